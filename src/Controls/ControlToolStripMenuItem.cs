@@ -1,0 +1,41 @@
+#nullable disable
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+using CutilDotNet.Helper;
+using static CutilDotNet.Util.API;
+
+namespace utilUIDotNet.Controls
+{
+    [ToolboxItem(false)]
+    public class ControlToolStripMenuItem : ToolStripMenuItem
+    {
+        private System.ComponentModel.IContainer components = null;
+
+        public ControlToolStripMenuItem()
+        {
+            InitializeComponent();
+        }
+
+        protected override Point DropDownLocation
+        {
+            get { return new Point(base.DropDownLocation.X, base.DropDownLocation.Y + 1); }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+
+            base.Dispose(disposing);
+        }
+
+
+        private void InitializeComponent()
+        {
+            this.Name = "ControlToolStripMenuItem";
+        }
+    }
+}
