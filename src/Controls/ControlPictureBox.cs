@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
 using utilUIDotNet.Util;
+using CutilDotNet.Resource;
 
 namespace utilUIDotNet.Controls
 {
@@ -71,7 +72,7 @@ namespace utilUIDotNet.Controls
             this.SetStyle(ControlStyles.UserPaint | ControlStyles.SupportsTransparentBackColor
                 | ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer, true);
             InitializeComponent();
-            this.imageList = utilUI.ResourceImageList;
+            this.imageList = utilUI.ResourceImageList.Default;
             this.imgResourceName = "";
             this.imgTransparenceColor = Color.Empty;
             this.tooltip = null;

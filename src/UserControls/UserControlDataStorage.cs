@@ -8,6 +8,7 @@ using System.Windows.Forms;
 
 using utilUIDotNet.Controls;
 using utilUIDotNet.Util;
+using CutilDotNet.Resource;
 using CutilDotNet.Translation;
 
 #endregion
@@ -203,7 +204,7 @@ namespace utilUIDotNet.UserControls
 
 			const string PrefixDefault = "mgr_db_";
 
-			ResourceImageList imageList = utilUI.ResourceImageList;
+			ResourceImageList imageList = utilUI.ResourceImageList.Default;
 
 			controlFlatButtonSave.TooltipText = TrtMsg.Get(TrtMsg.Group.CustControl, 2012, "Speichern");
 			controlFlatButtonSave.BackColor = BackColor;

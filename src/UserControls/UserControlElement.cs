@@ -1,5 +1,6 @@
 #nullable disable
 using CutilDotNet.Util;
+using CutilDotNet.Resource;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -722,7 +723,7 @@ public class UserControlElement : UserControlBase
     selectedItems = new UserControlElementItemDataSelectedCollection(this);
     updating = false;
     needUpdate = false;
-    imageList = utilUI.ResourceImageList;
+    imageList = utilUI.ResourceImageList.Default;
     updateItemList = new List<UserControlElementItem>();
     toolTipItemData = new ToolTipData(this);
     multiSelect = false;

@@ -1,5 +1,6 @@
 using CutilDotNet;
 using CutilDotNet.Util;
+using CutilDotNet.Resource;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using utilUIDotNet.Util;
+using CutilDotNet.Resource;
 
 namespace utilUIDotNet.Controls.Basic
 {
@@ -108,7 +109,7 @@ namespace utilUIDotNet.Controls.Basic
 
             Font = utilUI.Fonts.ActiveFontTitle;
 
-            resourceImageList = utilUI.ResourceImageList;
+            resourceImageList = utilUI.ResourceImageList.Default;
 
             // Initializes the images listSizes
             int w = utilUI.DpiScale.ScaledValue(16);            

@@ -227,7 +227,7 @@ namespace utilUIDotNet.UserControls.Basic
         public UserControlFolderView()
         {
             this.Font = utilUI.Fonts.DefaultFont;
-            imageList = utilUI.ResourceImageList;
+            imageList = utilUI.ResourceImageList.Default;
             InitializeComponent();
 
             // Minimum height equals the toolbar height, so a control at exactly this height shows
