@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using utilUIDotNet.Controls;
 using utilUIDotNet.Forms;
+using utilUIDotNet.UserControls;
 
 namespace Example
 {
@@ -18,6 +19,9 @@ namespace Example
 
             var panel = new FlowLayoutPanel { Dock = DockStyle.Fill, FlowDirection = FlowDirection.TopDown };
             panel.Controls.Add(new ControlLabel { Text = "A FormBase with the library's controls", AutoSize = true });
+            var name = new UserControlLabeledTextBox { Label = "Name", Width = 300 };
+            name.Bind(new FieldString("a field's text"));
+            panel.Controls.Add(name);
             form.Controls.Add(panel);
 
             // "--close-after N": closes after N seconds (saving the window's bounds), for a run without a person.

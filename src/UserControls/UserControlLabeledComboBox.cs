@@ -7,7 +7,7 @@ using System.Windows.Forms;
 namespace utilUIDotNet.UserControls
 {
     /// <summary>
-    /// Labelled wrapper around UserControlComboBox. Most members pass straight through to the inner
+    /// Labelled wrapper around ControlComboBox. Most members pass straight through to the inner
     /// combo box.
     /// </summary>
     [ToolboxItem(true)]
@@ -110,7 +110,7 @@ namespace utilUIDotNet.UserControls
         #region Vom Komponenten-Designer generierter Code
 
         private System.ComponentModel.IContainer components;
-        private UserControlComboBox userControlComboBox1;
+        private utilUIDotNet.Controls.ControlComboBox userControlComboBox1;
 
         /// <summary>
         /// Erforderliche Methode für die Designerunterstützung.
@@ -118,7 +118,7 @@ namespace utilUIDotNet.UserControls
         /// </summary>
         private void InitializeComponent()
         {
-            this.userControlComboBox1 = new utilUIDotNet.UserControls.UserControlComboBox();
+            this.userControlComboBox1 = new utilUIDotNet.Controls.ControlComboBox();
             this.SuspendLayout();
             // 
             // userControlComboBox1

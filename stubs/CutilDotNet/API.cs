@@ -59,7 +59,6 @@ namespace CutilDotNet.Util
 
         private static readonly Dictionary<IntPtr, int> classStyles = new Dictionary<IntPtr, int>();
         private static readonly Dictionary<IntPtr, Region> regions = new Dictionary<IntPtr, Region>();
-        private static readonly Dictionary<IntPtr, string> cueBanners = new Dictionary<IntPtr, string>();
 
         private static Control Find(IntPtr handle)
         {
@@ -264,20 +263,30 @@ namespace CutilDotNet.Util
             return IntPtr.Zero;
         }
 
-        /// <summary>The grey text an empty text box shows; see CueBanner.</summary>
+        /// <summary>The grey text that an empty text box shows while it has no focus: a label in the box.</summary>
         public static bool SetCueBanner(IntPtr hwnd, string text)
         {
-            if (!(Find(hwnd) is TextBox))
+            if (!(Find(hwnd) is TextBox box))
                 return false;
-            lock (cueBanners)
-                cueBanners[hwnd] = text;
+            Label cue = box.Controls.OfType<Label>().FirstOrDefault(label => label.Name == "CueBanner");
+            if (cue == null)
+            {
+                cue = new Label { Name = "CueBanner", Dock = DockStyle.Fill, ForeColor = SystemColors.GrayText, Cursor = Cursors.IBeam };
+                cue.Click += (sender, e) => box.Focus();
+                EventHandler update = (sender, e) =>
+                {
+                    cue.Font = box.Font;
+                    cue.BackColor = box.BackColor;
+                    cue.Visible = box.TextLength == 0 && !box.Focused;
+                };
+                box.TextChanged += update;
+                box.GotFocus += update;
+                box.LostFocus += update;
+                box.Controls.Add(cue);
+                update(box, EventArgs.Empty);
+            }
+            cue.Text = text;
             return true;
-        }
-
-        public static string CueBanner(IntPtr hwnd)
-        {
-            lock (cueBanners)
-                return cueBanners.TryGetValue(hwnd, out string text) ? text : null;
         }
 
         public static bool InternetGetConnectedState(out int flags, int reserved)

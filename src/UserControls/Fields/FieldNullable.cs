@@ -1,0 +1,16 @@
+namespace utilUIDotNet.UserControls.Fields
+{
+    /// <summary>
+    /// A field that may have no value; without one it shows an empty text.
+    /// </summary>
+    public abstract class FieldNullable : FieldBase
+    {
+        public bool IsNull { get; set; }
+
+        public override string DisplayValue
+        {
+            get { return ""; }
+            set { IsNull = true; }
+        }
+    }
+}
