@@ -49,5 +49,31 @@ namespace utilUIDotNet.Tests
             }
             return condition();
         }
+
+        /// <summary>Answers the next message box that opens on this thread; returns what it saw.</summary>
+        public static MessageBoxAnswer AnswerMessageBox(DialogResult answer)
+        {
+            var seen = new MessageBoxAnswer();
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (sender, e) =>
+            {
+                foreach (Form form in Application.OpenForms)
+                {
+                    if (form.GetType().Name != "MessageBoxForm")
+                        continue;
+                    timer.Dispose();
+                    seen.Shown = true;
+                    form.DialogResult = answer;
+                    return;
+                }
+            };
+            timer.Start();
+            return seen;
+        }
+
+        public class MessageBoxAnswer
+        {
+            public bool Shown;
+        }
     }
 }

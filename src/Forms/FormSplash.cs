@@ -111,12 +111,12 @@ namespace utilUIDotNet.Forms
 
 		/// <summary>
 		/// base.OnMove is not called, so Move event handlers do not run. The handle is rebuilt and
-		/// repainted synchronously on every move.
+		/// repainted after every move, once the move is done (Mono raises Move within it).
 		/// </summary>
 		protected override void OnMove(EventArgs e)
 		{
-			RecreateHandle();
-			Refresh();
+			if (IsHandleCreated && !RecreatingHandle)
+				BeginInvoke((Action)(() => { RecreateHandle(); Refresh(); }));
 		}
         #endregion Overrides
 
