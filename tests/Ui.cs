@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -69,6 +71,27 @@ namespace utilUIDotNet.Tests
             };
             timer.Start();
             return seen;
+        }
+
+        /// <summary>Calls a control's protected event method, as its window's messages would.</summary>
+        public static void Raise(object target, string method, EventArgs args)
+        {
+            MethodInfo found = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+                .First(m => m.Name == method && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType.IsInstanceOfType(args));
+            found.Invoke(target, new object[] { args });
+        }
+
+        public static MouseEventArgs LeftButton(int x = 1, int y = 1) => new MouseEventArgs(MouseButtons.Left, 1, x, y, 0);
+
+        /// <summary>Holds the modifier keys down for Control.ModifierKeys (Mono's X11 keyboard state).</summary>
+        public static void HoldModifiers(Keys keys)
+        {
+            Assembly forms = typeof(Form).Assembly;
+            object driver = forms.GetType("System.Windows.Forms.XplatUI").GetField("driver", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            object keyboard = driver.GetType().GetField("Keyboard", BindingFlags.Static | BindingFlags.Instance | BindingFlags.NonPublic).GetValue(driver);
+            byte[] state = (byte[])keyboard.GetType().GetField("key_state_table", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(keyboard);
+            state[0x10] = (byte)((keys & Keys.Shift) != 0 ? 0x80 : 0);
+            state[0x11] = (byte)((keys & Keys.Control) != 0 ? 0x80 : 0);
         }
 
         public class MessageBoxAnswer

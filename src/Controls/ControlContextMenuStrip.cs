@@ -52,6 +52,7 @@ namespace utilUIDotNet.Controls
 		private void Init()
 		{
 			this.isTranslated = false;
+			Renderer = Basic.ControlToolStrip.SharedRenderer;
 		}
 		#endregion Initialize
 

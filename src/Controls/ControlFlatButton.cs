@@ -522,6 +522,8 @@ namespace utilUIDotNet.Controls
 
         }
 
+        static ControlToolStripRenderer ControltoolStripRenderer => ControlToolStrip.SharedRenderer;
+
         void DrawToolStripBackground(PaintEventArgs e)
         {
             var colors = ControltoolStripRenderer.ToolStripColorTable;

@@ -455,7 +455,7 @@ namespace utilUIDotNet.Controls.Basic
             // the selection. Until then SelectedItem returns an empty string.
             selected = 0;
 
-            type = ToolStripItemType.SplitButton;
+            type = ToolStripItemType.Combobox;
         }
     }
 }

@@ -34,11 +34,12 @@ namespace utilUIDotNet.Controls.Basic
         public ControlToolStripRenderer(ControlToolStripColorTable toolStripColorTable)
             : base(toolStripColorTable)
         {
-            // Keeps the colour table in step with the application theme. The handler only writes
-            // colours into the table and invalidates nothing, so strips show new colours on their
-            // next paint.
+            // Keeps the colour table in step with the application theme, starting with the current
+            // one. The handler only writes colours into the table and invalidates nothing, so
+            // strips show new colours on their next paint.
             utilUI.VisualStyle.StyleChanged += new VisualStyle.StyleChangedHandler(VisualStyle_StyleChanged);
             this.toolStripColorTable = toolStripColorTable;
+            VisualStyle_StyleChanged(utilUI.VisualStyle.Current);
         }
 
         private void VisualStyle_StyleChanged(VisualStyle style)

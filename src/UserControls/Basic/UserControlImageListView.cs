@@ -235,12 +235,13 @@ namespace utilUIDotNet.UserControls.Basic
                ControlStyles.DoubleBuffer |
                ControlStyles.OptimizedDoubleBuffer, true);
 
+      // Before InitializeComponent: the layout it resumes raises SizeChanged, which walks the items.
+      items = new List<UserControlImageListViewItem>();
+
       InitializeComponent();
 
       base.BackColor = Color.White;
       controlPanelShowArea.BackColor = Color.White;
-
-      items = new List<UserControlImageListViewItem>();
 
       selectedItem = -1;
       lastPanelWidth = 0;
