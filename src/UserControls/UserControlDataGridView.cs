@@ -254,7 +254,8 @@ namespace utilUIDotNet.UserControls
 
             string strValue = "";
             bool parsingApplied = true;
-            Type desiredType = dataGridView[e.ColumnIndex, e.RowIndex].ValueType;
+            // The column's type: under Mono a bound cell reports Object instead of its column's type.
+            Type desiredType = dataGridView.Columns[e.ColumnIndex].ValueType;
 
             object newValue = null;
 
@@ -425,6 +426,8 @@ namespace utilUIDotNet.UserControls
             dataGridView.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
             dataGridView.Size = new System.Drawing.Size( 293, 251 );
             dataGridView.TabIndex = 1;
+            dataGridView.CellParsing += new DataGridViewCellParsingEventHandler( dataGridView_CellParsing );
+            dataGridView.CellValidating += new DataGridViewCellValidatingEventHandler( dataGridView_CellValidating );
             // 
             // UserControlDataGridView
             // 

@@ -251,14 +251,24 @@ namespace CutilDotNet.Util
             return true;
         }
 
-        /// <summary>WM_SETFONT sets the control's font; LVM_SETICONSPACING has no Windows Forms counterpart.</summary>
+        /// <summary>
+        /// WM_SETFONT sets the control's font. A font handle cannot be read back into a font here, so
+        /// the font is taken from the parent whose font has that handle (a combo box hands its edit
+        /// box its own font). LVM_SETICONSPACING has no Windows Forms counterpart.
+        /// </summary>
         public static IntPtr SendMessage(IntPtr hwnd, int msg, int wParam, int lParam)
         {
             Control control = Find(hwnd);
             if (control != null && msg == WM_SETFONT)
             {
-                try { control.Font = Font.FromHfont(new IntPtr(wParam)); }
-                catch (ArgumentException) { }
+                for (Control owner = control.Parent; owner != null; owner = owner.Parent)
+                {
+                    if (owner.Font.ToHfont().ToInt32() == wParam)
+                    {
+                        control.Font = owner.Font;
+                        break;
+                    }
+                }
             }
             return IntPtr.Zero;
         }

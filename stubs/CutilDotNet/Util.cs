@@ -1,5 +1,5 @@
 // Stand-in for CutilDotNet.Util, the host's utility library (not served by any registry):
-// callbacks to the host, the application's idle event, tracing, logging and messages.
+// callbacks to the host, the application's idle event, tracing and logging.
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -92,24 +92,6 @@ namespace CutilDotNet.Util
         public static void SetShowLoggingTime(DateTime time)
         {
             ShowLoggingTime = time;
-        }
-    }
-
-    public static class MessageControl
-    {
-        public static DialogResult ShowInformation(string text, string caption)
-        {
-            return MessageBox.Show(text, caption, MessageBoxButtons.OK, MessageBoxIcon.Information);
-        }
-
-        public static DialogResult ShowWarning(string text, string caption)
-        {
-            return MessageBox.Show(text, caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-        }
-
-        public static DialogResult ShowYesNo(string text, string caption)
-        {
-            return MessageBox.Show(text, caption, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
         }
     }
 
