@@ -32,6 +32,9 @@ namespace utilUIDotNet.Controls
             AutoResetEvent autoEvent = new AutoResetEvent(false);
             this.timerDownloadFile = new System.Threading.Timer(new TimerCallback(CheckStatus),
                     autoEvent, -1, -1);
+            // Mono's WebClient reports progress only while the event has a subscriber; the timeout
+            // and FileDownloadSuccessful depend on it.
+            this.DownloadProgressChanged += delegate { };
         }
 
         protected override WebResponse GetWebResponse(WebRequest request)

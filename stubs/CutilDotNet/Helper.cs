@@ -53,10 +53,10 @@ namespace CutilDotNet.Helper
 
     public static class FileHelper
     {
-        /// <summary>Starts the program registered for a file or link.</summary>
+        /// <summary>Starts the program registered for a file or link: xdg-open, the desktop's opener.</summary>
         public static Process StartProcess(string fileName)
         {
-            return Process.Start(new ProcessStartInfo(fileName) { UseShellExecute = true });
+            return Process.Start(new ProcessStartInfo("xdg-open", "\"" + fileName.Replace("\"", "\\\"") + "\"") { UseShellExecute = false });
         }
     }
 }
