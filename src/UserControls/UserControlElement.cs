@@ -715,10 +715,11 @@ public class UserControlElement : UserControlBase
     // The list stays null until a count greater than zero is set.
     ContextMenuStripCount = 0;
     SetStyle(ControlStyles.UserPaint | ControlStyles.AllPaintingInWmPaint | ControlStyles.DoubleBuffer | ControlStyles.OptimizedDoubleBuffer, value: true);
+    // Before InitializeComponent: under Mono its layout raises Resize, which refreshes the items.
+    allItemList = new UserControlElementAllItemList();
     InitializeComponent();
     lastSynchronisationTicks = -1L;
     version = 0u;
-    allItemList = new UserControlElementAllItemList();
     freeControlList = new UserControlElementFreeControlList();
     selectedItems = new UserControlElementItemDataSelectedCollection(this);
     updating = false;
@@ -1222,7 +1223,7 @@ public class UserControlElement : UserControlBase
     if (lastItemData != null)
     {
       // isLast is true when nothing follows the returned row, not counting collapsed children.
-      lastItemData.GetNextItem(goTroughCollapsedChildren: false, goTroughEmptyAndCollapsedControls: true, out itemData);
+      lastItemData.GetNextItem(expandable: false, firstItem: true, out itemData);
       isLast = itemData == null;
     }
     return lastItemData;
@@ -1249,7 +1250,7 @@ public class UserControlElement : UserControlBase
     }
     if (firstItemData != null)
     {
-      firstItemData.GetPrevItem(goTroughCollapsedChildren: false, goTroughEmptyAndCollapsedControls: true, out itemData);
+      firstItemData.GetPrevItem(expandable: false, firstItem: true, out itemData);
       isFirst = itemData == null;
     }
     return firstItemData;
@@ -1265,12 +1266,12 @@ public class UserControlElement : UserControlBase
     {
       if (allItem.Visible && allItem.Selectable)
       {
-        allItem.SetSelection(selected: false, unselectOthers: true, UserControlElementItem.SelectedChangedEventArgs.States.None, UserControlElementItem.ModifierKeyState.Ctrl);
+        allItem.SetSelection(sendCallback: false, selected: true, UserControlElementItem.SelectedChangedEventArgs.States.None, UserControlElementItem.ModifierKeyState.Ctrl);
       }
     }
     if (selectedItems.FirstItem != null)
     {
-      selectedItems.FirstItem.SetSelection(selected: true, unselectOthers: true, UserControlElementItem.SelectedChangedEventArgs.States.None, UserControlElementItem.ModifierKeyState.Ctrl);
+      selectedItems.FirstItem.SetSelection(sendCallback: true, selected: true, UserControlElementItem.SelectedChangedEventArgs.States.None, UserControlElementItem.ModifierKeyState.Ctrl);
     }
   }
 
@@ -1387,11 +1388,11 @@ public class UserControlElement : UserControlBase
           rectangleSelectionList.Add(allItem);
           if (modifier == UserControlElementItem.ModifierKeyState.Ctrl && allItem.Selected)
           {
-            allItem.SetSelection(selected: true, unselectOthers: false, UserControlElementItem.SelectedChangedEventArgs.States.MouseButtonLeft, modifier);
+            allItem.SetSelection(sendCallback: true, selected: false, UserControlElementItem.SelectedChangedEventArgs.States.MouseButtonLeft, modifier);
           }
           else
           {
-            allItem.SetSelection(selected: true, unselectOthers: true, UserControlElementItem.SelectedChangedEventArgs.States.MouseButtonLeft, modifier);
+            allItem.SetSelection(sendCallback: true, selected: true, UserControlElementItem.SelectedChangedEventArgs.States.MouseButtonLeft, modifier);
           }
         }
       }
@@ -1400,11 +1401,11 @@ public class UserControlElement : UserControlBase
         rectangleSelectionList.Remove(allItem);
         if (modifier == UserControlElementItem.ModifierKeyState.Ctrl && !allItem.Selected)
         {
-          allItem.SetSelection(selected: true, unselectOthers: true, UserControlElementItem.SelectedChangedEventArgs.States.MouseButtonLeft, modifier);
+          allItem.SetSelection(sendCallback: true, selected: true, UserControlElementItem.SelectedChangedEventArgs.States.MouseButtonLeft, modifier);
         }
         else
         {
-          allItem.SetSelection(selected: true, unselectOthers: false, UserControlElementItem.SelectedChangedEventArgs.States.MouseButtonLeft, modifier);
+          allItem.SetSelection(sendCallback: true, selected: false, UserControlElementItem.SelectedChangedEventArgs.States.MouseButtonLeft, modifier);
         }
       }
     }
@@ -1558,7 +1559,7 @@ public class UserControlElement : UserControlBase
       }
       if (foundItemData == null)
       {
-        currentItemData.GetNextItem(goTroughCollapsedChildren: true, goTroughEmptyAndCollapsedControls: true, out currentItemData);
+        currentItemData.GetNextItem(expandable: true, firstItem: true, out currentItemData);
         // Reaching the selected item again ends the pass. Together with the second pass from
         // allItemList[0], this makes the search wrap around the list once.
         if (currentItemData == selectedItemData)
@@ -1578,7 +1579,7 @@ public class UserControlElement : UserControlBase
       }
       if (foundItemData == null)
       {
-        currentItemData.GetNextItem(goTroughCollapsedChildren: true, goTroughEmptyAndCollapsedControls: true, out currentItemData);
+        currentItemData.GetNextItem(expandable: true, firstItem: true, out currentItemData);
         if (currentItemData == selectedItemData)
         {
           currentItemData = null;
@@ -1698,7 +1699,7 @@ public class UserControlElement : UserControlBase
     // Without a rectangle, every selected item gets SetSelection again with no modifier.
     foreach (object selectedItem in selectedItems)
     {
-      ((UserControlElementItemData)selectedItem).SetSelection(selected: true, unselectOthers: false, UserControlElementItem.SelectedChangedEventArgs.States.MouseButtonLeft, UserControlElementItem.ModifierKeyState.None);
+      ((UserControlElementItemData)selectedItem).SetSelection(sendCallback: true, selected: false, UserControlElementItem.SelectedChangedEventArgs.States.MouseButtonLeft, UserControlElementItem.ModifierKeyState.None);
     }
   }
 

@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using utilUIDotNet.Constants;
 using utilUIDotNet.UserControls;
 using CutilDotNet.Util;
 

@@ -79,7 +79,7 @@ namespace utilUIDotNet.UserControls
                     if (imageItem != null)
                     {
                         imageItem.Top = (this.Size.Height - imageItem.Size.Width) / 2;
-                        if (imageItem.Alignment == UserControlElementItemData.ImageItemAlignmentType.Left)
+                        if (imageItem.Alignment == System.Windows.Forms.HorizontalAlignment.Left)
                         {
                             imageItem.Left = posLeft;
                             // Each image takes its width plus 2. Two 16-pixel left images starting

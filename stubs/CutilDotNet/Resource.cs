@@ -7,10 +7,10 @@ namespace CutilDotNet.Resource
 {
     public class ResourceImageList
     {
-        private readonly List<Image> images = new List<Image>();
+        private readonly List<Bitmap> images = new List<Bitmap>();
         private readonly Dictionary<string, int> indexByName = new Dictionary<string, int>();
 
-        public Image this[int index] => images[index];
+        public Bitmap this[int index] => images[index];
 
         /// <summary>The image-list index of the named image at the given size.</summary>
         public int AddResource(string name, int width, int height, Color transparencyColor)
@@ -30,7 +30,7 @@ namespace CutilDotNet.Resource
 
         public Bitmap GetBitmap(string name, Color transparencyColor)
         {
-            return (Bitmap)this[AddResource(name, 16, 16, transparencyColor)];
+            return this[AddResource(name, 16, 16, transparencyColor)];
         }
 
         private static Bitmap Placeholder(int width, int height, Color transparencyColor)
