@@ -56,7 +56,8 @@ namespace utilUIDotNet.UserControls
             if (ItemData != null)
             {
                 UserControlElementItemDataSelectedCollection selectedCol = ItemData.ParentElement != null ? ItemData.ParentElement.SelectedItems : null;
-                if (selectedCol != null && selectedCol.Count > 0)
+                // LastItem is cleared when that item is unselected while others stay selected.
+                if (selectedCol != null && selectedCol.Count > 0 && selectedCol.LastItem != null)
                 {
                     UserControlElementItemData selectedItem = selectedCol.LastItem;
                     for (int i = 0; i < selectedItem.TextCount; i++)

@@ -14,11 +14,17 @@ namespace CutilDotNet.Util
 
     public delegate void DotNetCallbackEventHandler(object sender, DotNetCallbackArgs args);
 
-    /// <summary>The callback into the host program. No host is here: nothing handles it.</summary>
+    /// <summary>
+    /// The callback into the host program. The host is not here: Host stands for it, and without
+    /// one nothing handles the callback.
+    /// </summary>
     public class Callback
     {
+        public static DotNetCallbackEventHandler Host;
+
         public bool Execute(object sender, DotNetCallbackArgs args)
         {
+            Host?.Invoke(sender, args);
             return args.Handled;
         }
     }

@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using CutilDotNet.Util;
+using utilUIDotNet.Controls.Basic;
+using utilUIDotNet.Forms;
+using utilUIDotNet.UserControls;
+using Xunit;
+
+namespace utilUIDotNet.Tests
+{
+    /// <summary>A host's window with a tree: it applies the selections and expansions the tree asks for.</summary>
+    internal sealed class TreeHost : IDisposable
+    {
+        public readonly FormBase Form = new FormBase { HideOnClose = false, Size = new Size(400, 300) };
+        public readonly UserControlElementTreeDefault Tree = new UserControlElementTreeDefault { Dock = DockStyle.Fill, MultiSelect = true };
+        public readonly List<DotNetCallbackArgs> Sent = new List<DotNetCallbackArgs>();
+        public int UpdateSelectedCount;
+        private uint nextHandle = 1;
+
+        public TreeHost()
+        {
+            Form.CallbackEvent += (sender, args) => Sent.Add(args);
+            Callback.Host = (sender, args) => Sent.Add(args);
+            Form.Controls.Add(Tree);
+            Tree.ExtendStateClosedArrowImageIndex = Tree.ImageList.AddResource("arrow_close", 16, 16, utilUI.Colors.TransparencyImage);
+            Tree.ExtendStateOpenArrowImageIndex = Tree.ImageList.AddResource("arrow_open", 16, 16, utilUI.Colors.TransparencyImage);
+            Tree.UpdateSelected += (item, selected) => { UpdateSelectedCount++; Apply(() => item.Selected = selected); };
+            Tree.UpdateExpanded += (item, expanded) => Apply(() => ((UserControlElementTreeItemData)item).Expanded = expanded);
+            Form.Show();
+        }
+
+        public void Apply(Action change)
+        {
+            Tree.BeginUpdate();
+            change();
+            Tree.EndUpdate();
+        }
+
+        /// <summary>Lets the tree lay out and synchronize, as it does when the application is idle.</summary>
+        public void Idle()
+        {
+            Ui.RunUntil(() => false, 60);
+        }
+
+        public UserControlElementTreeDefaultItemData Item(string text)
+        {
+            var item = new UserControlElementTreeDefaultItemData { DataHandle = nextHandle++ };
+            item.GetTextItem(0).Text = text;
+            return item;
+        }
+
+        /// <summary>Project (Floor 1, Floor 2 (Room)), Library, Fabric.</summary>
+        public UserControlElementTreeDefaultItemData[] Fill()
+        {
+            var items = new[] { Item("Project"), Item("Floor 1"), Item("Floor 2"), Item("Room"), Item("Library"), Item("Fabric") };
+            Apply(() =>
+            {
+                Tree.Items.Add(items[0]);
+                items[0].Items.Add(items[1]);
+                items[0].Items.Add(items[2]);
+                items[2].Items.Add(items[3]);
+                Tree.Items.Add(items[4]);
+                Tree.Items.Add(items[5]);
+            });
+            Idle();
+            return items;
+        }
+
+        public void Click(UserControlElementItemData item, Keys modifiers = Keys.None, MouseButtons button = MouseButtons.Left, string method = "OnMouseClick")
+        {
+            var text = item.GetTextItem(0);
+            Ui.HoldModifiers(modifiers);
+            Ui.Raise(item.Control, method, new MouseEventArgs(button, 1, text.Left + 2, text.Top + text.Height / 2, 0));
+            Ui.HoldModifiers(Keys.None);
+            Idle();
+        }
+
+        public T Last<T>() where T : DotNetCallbackArgs => Sent.OfType<T>().LastOrDefault();
+
+        public void Dispose()
+        {
+            Callback.Host = null;
+            Form.Close();
+            Form.Dispose();
+        }
+    }
+
+    public class ElementTests
+    {
+        [Fact]
+        public void ItemsAreShownByControlsThatAreReusedAfterRemoval()
+        {
+            using (var host = new TreeHost())
+            {
+                var items = host.Fill();
+                Assert.Equal(6, host.Tree.AllItemList.Count);
+                Assert.All(items, item => Assert.NotNull(item.Control));
+                Assert.True(items[3].Location.Y > items[2].Location.Y);
+                Assert.True(items[3].Location.X > items[0].Location.X || items[3].GetTextItem(0).Left > items[0].GetTextItem(0).Left);
+                int controls = host.Tree.ControlCount;
+
+                host.Apply(() => host.Tree.Items.Remove(items[5]));
+                host.Idle();
+                Assert.Equal(5, host.Tree.AllItemList.Count);
+                Assert.Null(host.Tree.AllItemList.FindByHandle(items[5].DataHandle));
+                var added = host.Item("Added");
+                host.Apply(() => host.Tree.Items.Add(added));
+                host.Idle();
+                Assert.NotNull(added.Control);
+                Assert.Equal(controls, host.Tree.ControlCount);
+                Assert.Same(added, host.Tree.AllItemList.FindByHandle(added.DataHandle));
+                Assert.False(host.Tree.MakeVisible(999u, MoveItem.Normal));
+            }
+        }
+
+        [Fact]
+        public void ClickCtrlShiftAndSelectAllKeepTheSelection()
+        {
+            using (var host = new TreeHost())
+            {
+                var items = host.Fill();
+                host.Click(items[1]);
+                Assert.True(items[1].Selected);
+                Assert.Single(host.Tree.SelectedItems.Cast<object>());
+                Assert.True(host.UpdateSelectedCount > 0);
+                Assert.True(host.Last<UserControlElementItem.SelectedChangedEventArgs>() != null);
+
+                host.Click(items[3], Keys.Shift);
+                Assert.True(items[1].Selected && items[2].Selected && items[3].Selected);
+                Assert.False(items[0].Selected);
+
+                host.Click(items[4], Keys.Control);
+                Assert.True(items[1].Selected && items[4].Selected);
+                host.Click(items[4], Keys.Control);
+                Assert.False(items[4].Selected);
+                Assert.True(items[1].Selected);
+
+                host.Click(items[0]);
+                Assert.Equal(new[] { items[0] }, host.Tree.SelectedItems.Cast<object>().ToArray());
+
+                host.Tree.SelectAllItems();
+                host.Idle();
+                Assert.All(items, item => Assert.True(item.Selected));
+            }
+        }
+    }
+}
