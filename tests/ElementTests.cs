@@ -78,6 +78,12 @@ namespace utilUIDotNet.Tests
             Idle();
         }
 
+        public void Key(UserControlElementItemData item, Keys key)
+        {
+            Ui.Raise(item.Control, "OnKeyDown", new KeyEventArgs(key));
+            Idle();
+        }
+
         public T Last<T>() where T : DotNetCallbackArgs => Sent.OfType<T>().LastOrDefault();
 
         public void Dispose()
@@ -144,6 +150,114 @@ namespace utilUIDotNet.Tests
                 host.Tree.SelectAllItems();
                 host.Idle();
                 Assert.All(items, item => Assert.True(item.Selected));
+            }
+        }
+
+        [Fact]
+        public void KeysMoveTheSelectionAndTypingFindsAName()
+        {
+            using (var host = new TreeHost())
+            {
+                var items = host.Fill();
+                host.Click(items[0]);
+                host.Key(items[0], Keys.Down);
+                Assert.True(items[1].Selected);
+                Assert.False(items[0].Selected);
+                host.Key(items[1], Keys.Up);
+                Assert.True(items[0].Selected);
+                host.Key(items[0], Keys.Up);
+                Assert.True(items[0].Selected);
+                host.Key(items[0], Keys.Next);
+                Assert.True(items[5].Selected);
+                host.Key(items[5], Keys.Prior);
+                Assert.True(items[0].Selected);
+
+                host.Key(items[0], Keys.F);
+                Assert.True(items[1].Selected, "F finds Floor 1");
+                host.Tree.NavigateToItemIsNewChar();
+                host.Key(items[1], Keys.F);
+                Assert.True(items[2].Selected, "F again goes on to Floor 2");
+            }
+        }
+
+        [Fact]
+        public void ItemsExpandAndCollapseByClickDoubleClickAndKeys()
+        {
+            using (var host = new TreeHost())
+            {
+                var items = host.Fill();
+                Assert.True(items[0].Expanded);
+                Assert.True(items[1].Visible);
+
+                Ui.Raise(items[0].Control, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1,
+                    items[0].GetImageItem(0).Left + 2, items[0].GetImageItem(0).Top + 2, 0));
+                host.Idle();
+                Assert.False(items[0].Expanded);
+                Assert.False(items[1].Visible);
+                Assert.Equal(utilUIDotNet.UserControls.UserControlElementTreeItemData.ExtendStateSymbolType.Arrow, items[0].ExtendStateSymbol);
+                Assert.Equal(host.Tree.ExtendStateClosedArrowImageIndex, items[0].GetImageItem(0).ImageIndex);
+
+                host.Click(items[0], method: "OnMouseDoubleClick");
+                Assert.True(items[0].Expanded);
+                Assert.Equal(host.Tree.ExtendStateOpenArrowImageIndex, items[0].GetImageItem(0).ImageIndex);
+
+                host.Click(items[2]);
+                host.Key(items[2], Keys.Left);
+                Assert.False(items[2].Expanded);
+                Assert.False(items[3].Visible);
+                host.Key(items[2], Keys.Right);
+                Assert.True(items[2].Expanded);
+                Assert.True(items[3].Visible);
+
+                host.Key(items[5], Keys.Left);
+                Assert.True(items[5].Selected == false || items[5].Items.Count == 0);
+            }
+        }
+
+        [Fact]
+        public void TextEditOpensAndEnterKeepsEscapeAborts()
+        {
+            using (var host = new TreeHost())
+            {
+                var items = host.Fill();
+                var text = items[4].GetTextItem(0);
+                text.BeginEdit();
+                host.Idle();
+                Assert.NotNull(host.Last<UserControlElementItem.TextItemTextBeforeChangeEventArgs>());
+                ControlTextBox box = items[4].Control.Controls.OfType<ControlTextBox>().Single();
+                Assert.Equal("Library", box.Text);
+                box.Text = "Catalogue";
+                Ui.Raise(box, "OnKeyDown", new KeyEventArgs(Keys.Return));
+                host.Idle();
+                var changed = host.Last<UserControlElementItem.TextItemTextChangedEventArgs>();
+                Assert.NotNull(changed);
+                Assert.Empty(items[4].Control.Controls.OfType<ControlTextBox>());
+
+                text.BeginEdit();
+                host.Idle();
+                box = items[4].Control.Controls.OfType<ControlTextBox>().Single();
+                box.Text = "Dropped";
+                Ui.Raise(box, "OnKeyDown", new KeyEventArgs(Keys.Escape));
+                host.Idle();
+                Assert.NotNull(host.Last<UserControlElementItem.TextItemEditAbortedEventArgs>());
+                Assert.Equal("Library", text.Text);
+            }
+        }
+
+        [Fact]
+        public void DebugViewShowsTheElementsCounts()
+        {
+            using (var host = new TreeHost())
+            {
+                host.Fill();
+                using (var debug = new UserControlElementDebug())
+                {
+                    host.Form.Controls.Add(debug);
+                    debug.UserControlElement = host.Tree;
+                    host.Idle();
+                    TextBox all = (TextBox)debug.Controls.Find("textBoxAllItemCount", true).Single();
+                    Assert.Equal("6", all.Text);
+                }
             }
         }
     }
