@@ -20,10 +20,13 @@ namespace utilUIDotNet.Tests
         public int UpdateSelectedCount;
         private uint nextHandle = 1;
 
+        /// <summary>What the host answers: true marks a callback handled.</summary>
+        public Func<DotNetCallbackArgs, bool> Answer = args => false;
+
         public TreeHost()
         {
-            Form.CallbackEvent += (sender, args) => Sent.Add(args);
-            Callback.Host = (sender, args) => Sent.Add(args);
+            Form.CallbackEvent += (sender, args) => { Sent.Add(args); args.Handled = Answer(args); };
+            Callback.Host = (sender, args) => { Sent.Add(args); args.Handled = Answer(args); };
             Form.Controls.Add(Tree);
             Tree.ExtendStateClosedArrowImageIndex = Tree.ImageList.AddResource("arrow_close", 16, 16, utilUI.Colors.TransparencyImage);
             Tree.ExtendStateOpenArrowImageIndex = Tree.ImageList.AddResource("arrow_open", 16, 16, utilUI.Colors.TransparencyImage);
@@ -258,6 +261,108 @@ namespace utilUIDotNet.Tests
                     TextBox all = (TextBox)debug.Controls.Find("textBoxAllItemCount", true).Single();
                     Assert.Equal("6", all.Text);
                 }
+            }
+        }
+
+        [Fact]
+        public void ContextMenuOpensWhenTheHostAllowsAndReportsItsCommand()
+        {
+            using (var host = new TreeHost())
+            using (var menu = new ContextMenuStrip())
+            {
+                var items = host.Fill();
+                var rename = new ToolStripMenuItem("Rename");
+                menu.Items.Add(rename);
+                host.Tree.SetContextMenuStripItem(1, menu);
+
+                host.Click(items[4], button: MouseButtons.Right);
+                Assert.NotNull(host.Last<UserControlElementItem.BeforeShowContextMenuStripEventArgs>());
+                Assert.False(menu.Visible);
+
+                host.Answer = args => args is UserControlElementItem.BeforeShowContextMenuStripEventArgs;
+                host.Click(items[4], button: MouseButtons.Right);
+                Assert.True(menu.Visible);
+                Assert.True(items[4].Selected);
+                rename.PerformClick();
+                host.Idle();
+                var executed = host.Sent.OfType<ElementCallbackArgs>().LastOrDefault(a => a.GetType().Name.StartsWith("ExecuteToolStripDropDownItem"));
+                Assert.NotNull(executed);
+                menu.Close();
+            }
+        }
+
+        [Fact]
+        public void ToolTipShowsWhatTheHostFillsIn()
+        {
+            using (var host = new TreeHost())
+            {
+                var items = host.Fill();
+                host.Answer = args =>
+                {
+                    if (args is UserControlElementItem.ToolTipEventArgs)
+                    {
+                        host.Tree.ToolTipItemData.ToolTipText = "Library of parts";
+                        host.Tree.ToolTipItemData.ShowToolTip = true;
+                    }
+                    return false;
+                };
+                Control item = items[4].Control;
+                Cursor.Position = item.PointToScreen(new Point(items[4].GetTextItem(0).Left + 3, item.Height / 2));
+                Ui.Raise(item, "OnMouseHover", EventArgs.Empty);
+                Assert.NotNull(host.Last<UserControlElementItem.ToolTipEventArgs>());
+                Assert.Equal("Library of parts", FormToolTip.ToolTip.ToolTipText);
+                FormToolTip.ToolTip.Hide();
+            }
+        }
+
+        [Fact]
+        public void DragCallbacksReachTheHostAndAClosedItemOpensWhileDraggedOver()
+        {
+            using (var host = new TreeHost())
+            {
+                var items = host.Fill();
+                host.Apply(() => items[2].Expanded = false);
+                host.Idle();
+                host.Answer = args => args is UserControlElementItem.DragEnterEventArgs;
+                var data = new DataObject("text", "dragged");
+                Control target = items[2].Control;
+                Point over = target.PointToScreen(new Point(items[2].GetTextItem(0).Left + 3, target.Height / 2));
+                Func<DragEventArgs> drag = () => new DragEventArgs(data, 1, over.X, over.Y, DragDropEffects.Move, DragDropEffects.None);
+
+                Ui.Raise(target, "OnDragEnter", drag());
+                Assert.NotNull(host.Last<UserControlElementItem.DragEnterEventArgs>());
+                Ui.Raise(target, "OnDragOver", drag());
+                Assert.NotNull(host.Last<UserControlElementItem.DragOverEventArgs>());
+                Assert.False(items[2].Expanded);
+                System.Threading.Thread.Sleep(utilUI.Times.AutoExpandTreeItem + 50);
+                Ui.Raise(target, "OnDragOver", drag());
+                host.Idle();
+                Assert.True(items[2].Expanded);
+
+                Ui.Raise(target, "OnDragDrop", drag());
+                Assert.NotNull(host.Last<UserControlElementItem.DragDropEventArgs>());
+                Ui.Raise(target, "OnDragEnter", drag());
+                Ui.Raise(target, "OnDragLeave", EventArgs.Empty);
+                Assert.NotNull(host.Last<UserControlElementItem.DragLeaveEventArgs>());
+            }
+        }
+
+        [Fact]
+        public void RectangleSelectionSelectsTheItemsUnderIt()
+        {
+            using (var host = new TreeHost())
+            {
+                var items = host.Fill();
+                host.Tree.RectangleSelection(new Point(5, items[1].Location.Y + 2));
+                Assert.NotNull(host.Last<UserControlElement.BeforeRectangleSelectionEventArgs>());
+                host.Tree.RectangleSelection(new Point(200, items[3].Location.Y + 4));
+                host.Idle();
+                Assert.True(host.Tree.IsRectangleSelecting);
+                Assert.True(items[1].Selected && items[2].Selected && items[3].Selected);
+                Assert.False(items[0].Selected || items[4].Selected);
+                host.Tree.RectangleSelectionEnd();
+                Assert.False(host.Tree.IsRectangleSelecting);
+                Assert.NotNull(host.Last<UserControlElement.RectangleSelectionEndEventArgs>());
             }
         }
     }

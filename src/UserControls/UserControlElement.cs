@@ -1160,6 +1160,8 @@ public class UserControlElement : UserControlBase
       pt.Y = bounds.Bottom - contextMenuStrip.Height;
     }
     pt = PointToClient(pt);
+    // The owner the menu's click handler looks for; Mono leaves SourceControl empty here.
+    contextMenuStrip.Tag = this;
     contextMenuStrip.Show(this, pt.X, pt.Y);
   }
 

@@ -1378,6 +1378,8 @@ namespace utilUIDotNet.UserControls
                     // converted only after clamping.
                     pt = PointToClient(pt);
                     ItemData.ToolTip.Hide();
+                    // The owner the menu's click handler looks for; Mono leaves SourceControl empty here.
+                    contextMenuStrip.Tag = this;
                     contextMenuStrip.Show(this, pt.X, pt.Y);
                 }
             }
