@@ -22,6 +22,7 @@ namespace Example
             var name = new UserControlLabeledTextBox { Label = "Name", Width = 300 };
             name.Bind(new FieldString("a field's text"));
             panel.Controls.Add(name);
+            panel.Controls.Add(Tree());
             form.Controls.Add(panel);
 
             // "--close-after N": closes after N seconds (saving the window's bounds), for a run without a person.
@@ -33,6 +34,32 @@ namespace Example
             }
             form.Shown += (sender, e) => Console.WriteLine("shown at " + form.DesktopBounds);
             Application.Run(form);
+        }
+
+        /// <summary>A tree of a few nested items; the host applies the expansions and selections it asks for.</summary>
+        private static UserControlElementTreeDefault Tree()
+        {
+            var tree = new UserControlElementTreeDefault { Size = new Size(300, 150), MultiSelect = true };
+            tree.ExtendStateClosedArrowImageIndex = tree.ImageList.AddResource("arrow_close", 16, 16, utilUI.Colors.TransparencyImage);
+            tree.ExtendStateOpenArrowImageIndex = tree.ImageList.AddResource("arrow_open", 16, 16, utilUI.Colors.TransparencyImage);
+            tree.UpdateExpanded += (item, expanded) => { tree.BeginUpdate(); ((UserControlElementTreeItemData)item).Expanded = expanded; tree.EndUpdate(); };
+            tree.UpdateSelected += (item, selected) => { tree.BeginUpdate(); item.Selected = selected; tree.EndUpdate(); };
+            uint handle = 1;
+            Func<string, UserControlElementTreeDefaultItemData> item = text =>
+            {
+                var data = new UserControlElementTreeDefaultItemData { DataHandle = handle++ };
+                data.GetTextItem(0).Text = text;
+                return data;
+            };
+            tree.BeginUpdate();
+            var project = item("Project");
+            tree.Items.Add(project);
+            project.Items.Add(item("Ground floor"));
+            project.Items.Add(item("First floor"));
+            project.Items[1].Items.Add(item("Kitchen"));
+            tree.Items.Add(item("Library"));
+            tree.EndUpdate();
+            return tree;
         }
     }
 }

@@ -122,6 +122,14 @@ namespace utilUIDotNet.Tests
                 Assert.Equal(controls, host.Tree.ControlCount);
                 Assert.Same(added, host.Tree.AllItemList.FindByHandle(added.DataHandle));
                 Assert.False(host.Tree.MakeVisible(999u, MoveItem.Normal));
+
+                host.Apply(() => items[4].MoveTo(0, host.Tree.Items));
+                host.Idle();
+                Assert.True(items[4].Location.Y < items[0].Location.Y);
+                int indent = items[1].GetTextItem(0).Left + items[1].Location.X;
+                host.Apply(() => host.Tree.LevelShifting = 30);
+                host.Idle();
+                Assert.True(items[1].GetTextItem(0).Left + items[1].Location.X > indent);
             }
         }
 
@@ -363,6 +371,57 @@ namespace utilUIDotNet.Tests
                 host.Tree.RectangleSelectionEnd();
                 Assert.False(host.Tree.IsRectangleSelecting);
                 Assert.NotNull(host.Last<UserControlElement.RectangleSelectionEndEventArgs>());
+            }
+        }
+
+        [Fact]
+        public void TableLaysOutColumnsAndRowsAndFollowsMovesAndHeaders()
+        {
+            using (var form = new Form { Size = new Size(400, 300) })
+            using (var table = new UserControlElementTable { Dock = DockStyle.Fill, ColumnHeight = 20, RowWidth = 60 })
+            {
+                uint handle = 1;
+                Func<string, UserControlElementTableItemData> cell = text =>
+                {
+                    var data = new UserControlElementTableItemData { DataHandle = handle++, TextCount = 1 };
+                    data.GetTextItem(0).Text = text;
+                    return data;
+                };
+                form.Controls.Add(table);
+                table.BeginUpdate();
+                var rows = cell("rows");
+                table.Rows.Add(rows);
+                rows.Items.Add(cell("Row 1"));
+                rows.Items.Add(cell("Row 2"));
+                var columns = new[] { cell("Width"), cell("Height") };
+                foreach (var column in columns)
+                {
+                    table.Columns.Add(column);
+                    column.Items.Add(cell(column.GetTextItem(0).Text + " 1"));
+                    column.Items.Add(cell(column.GetTextItem(0).Text + " 2"));
+                }
+                table.EndUpdate();
+                form.Show();
+                Ui.RunUntil(() => false, 100);
+
+                Assert.True(columns[1].Location.X > columns[0].Location.X);
+                Assert.Equal(rows.Items[1].Location.Y, columns[0].Items[1].Location.Y);
+                Assert.True(columns[0].Items[1].Location.Y > columns[0].Items[0].Location.Y);
+                Assert.Equal(20, columns[0].Size.Height);
+                Assert.All(table.AllItemList.Cast<UserControlElementItemData>(), item => Assert.True(item.Visible));
+
+                table.BeginUpdate();
+                columns[1].MoveTo(0, table.Columns);
+                table.EndUpdate();
+                Ui.RunUntil(() => false, 100);
+                Assert.True(columns[1].Location.X < columns[0].Location.X);
+                Assert.Equal(columns[1].Location.X, columns[1].Items[0].Location.X);
+
+                int top = columns[0].Items[0].Location.Y;
+                table.ShowColumns = false;
+                Ui.RunUntil(() => false, 100);
+                Assert.True(columns[0].Items[0].Location.Y < top);
+                form.Close();
             }
         }
     }

@@ -1843,6 +1843,11 @@ public class UserControlElement : UserControlBase
 
   protected override void Dispose(bool disposing)
   {
+    if (disposing)
+    {
+      // The static event would otherwise keep refreshing the disposed element on a style change.
+      utilUI.VisualStyle.StyleChanged -= VisualStyle_StyleChanged;
+    }
     if (disposing && components != null)
     {
       components.Dispose();

@@ -604,7 +604,8 @@ namespace utilUIDotNet.UserControls
                     (notifyUpdateBase is NotifyUpdateCollapse) ||
                     (notifyUpdateBase is NotifyUpdateResize) ||
                     (notifyUpdateBase is NotifyUpdateMoveNode) ||
-                    (notifyUpdateBase is NotifyUpdateExtendStateSymbolType))
+                    (notifyUpdateBase is NotifyUpdateExtendStateSymbolType) ||
+                    (notifyUpdateBase is NotifyUpdateLevelShifting))
             {
                 // Queued changes are drained by the next RefreshElement.
                 notifyUpdateList.Add(notifyUpdateBase);
