@@ -355,6 +355,12 @@ namespace utilUIDotNet.Controls
             loadIndex_ = 0;
             loadImageTime = DateTime.Now;
 
+            // The thumbnails load in the background; OnLoadComplete follows.
+            if (!myWorker_.IsBusy)
+            {
+                myWorker_.RunWorkerAsync(loadFileList_.ToArray());
+            }
+
         }
 
 
@@ -374,7 +380,7 @@ namespace utilUIDotNet.Controls
                         {
                             // Skips files whose name starts with a tilde. A file matching several
                             // patterns is listed once per pattern.
-                            if (!(file.Contains("\\~"))) fileList.Add(file);
+                            if (!(file.Contains(Path.DirectorySeparatorChar + "~"))) fileList.Add(file);
                         }
                     }
                 }

@@ -735,6 +735,12 @@ public class ControlFolderView : System.Windows.Forms.TreeView
       return path;
     } // End if
     string clean = path.Trim();
+    // A path of this file system ("/home/a") becomes its drive "/" followed by backslash-separated
+    // folders ("/\home\a"), the form the lookups below split.
+    if (clean.StartsWith("/"))
+    {
+      clean = "/" + clean.Replace('/', '\\');
+    } // End if
     // A leading My Computer segment is cut off, so the path starts with the drive or folder name
     // that SelectPath and PathExists look up.
     if (clean.StartsWith(string.Format(@"{0}\", this.shellBrowser_.MyComputerName), false, System.Globalization.CultureInfo.InstalledUICulture) && clean.Length > 12)
