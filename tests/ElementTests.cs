@@ -161,6 +161,12 @@ namespace utilUIDotNet.Tests
                 host.Tree.SelectAllItems();
                 host.Idle();
                 Assert.All(items, item => Assert.True(item.Selected));
+
+                bool? selectable = null;
+                host.Tree.UpdateSelectable += (item, value) => { selectable = value; host.Apply(() => item.Selectable = value); };
+                items[5].Selectable = false;
+                Assert.False(selectable);
+                Assert.False(items[5].Selectable);
             }
         }
 

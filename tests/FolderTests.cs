@@ -31,6 +31,9 @@ namespace utilUIDotNet.Tests
             Directory.Delete(root, true);
         }
 
+        private static IEnumerable<Control> AllControls(Control parent) =>
+            parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(AllControls(c)));
+
         private static string[] Children(TreeNode node) => node.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
 
         private ControlFolderView Show(ControlFolderView view)
@@ -86,6 +89,26 @@ namespace utilUIDotNet.Tests
             Assert.True(removable.Last());
             view.SelectedNode = view.Nodes[0].Nodes[0];
             Assert.False(removable.Last());
+
+            // The add menu asks for a folder; the answer is the dialog's OK.
+            string asked = null;
+            view.OnAddPathNode += (sender, e) => asked = e.Path;
+            var timer = new Timer { Interval = 200 };
+            timer.Tick += (sender, e) =>
+            {
+                foreach (Form open in Application.OpenForms.Cast<Form>().ToList())
+                    if (open.GetType().Name == "DialogForm")
+                    {
+                        timer.Stop();
+                        Button ok = AllControls(open).OfType<Button>().First(b => b.Text == "OK");
+                        ok.PerformClick();
+                    }
+            };
+            timer.Start();
+            view.OnAddRoot(view, EventArgs.Empty);
+            timer.Dispose();
+            Assert.NotNull(asked);
+            Assert.Same(view.SelectedNode, view.Nodes[asked]);
 
             view.SelectedNode = added;
             view.OnRemoveRoot(view, EventArgs.Empty);
