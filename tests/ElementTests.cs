@@ -175,6 +175,10 @@ namespace utilUIDotNet.Tests
         {
             using (var host = new TreeHost())
             {
+                host.Tree.NavigateToItem((uint)Keys.F);
+                host.Tree.SelectAllItems();
+                Assert.Equal(0, host.Tree.SelectedItems.Count);
+
                 var items = host.Fill();
                 host.Click(items[0]);
                 host.Key(items[0], Keys.Down);
@@ -258,6 +262,13 @@ namespace utilUIDotNet.Tests
                 host.Idle();
                 Assert.NotNull(host.Last<UserControlElementItem.TextItemEditAbortedEventArgs>());
                 Assert.Equal("Library", text.Text);
+
+                var locked = items[5].GetTextItem(0);
+                locked.Locked = true;
+                locked.BeginEdit();
+                host.Idle();
+                Assert.False(items[5].EditMode);
+                Assert.Empty(items[5].Control.Controls.OfType<ControlTextBox>());
             }
         }
 
