@@ -39,6 +39,30 @@ namespace utilUIDotNet.Tests
         }
 
         [Fact]
+        public void AProgramStartedAgainComesBackWhereItsFormWasSaved()
+        {
+            using (var config = new Config.UtConfig("ExampleForm"))
+            {
+                config.ChgSize("size", new Size(333, 222));
+                config.ChgPoint("pos", new Point(20, 30));
+                config.ChgInt("windowState", 0);
+            }
+            string example = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
+                "..", "..", "..", "..", "example", "bin", "Debug", "net48", "Example.exe"));
+            var start = new System.Diagnostics.ProcessStartInfo("mono", "\"" + example + "\" --close-after 1")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+            };
+            using (var process = System.Diagnostics.Process.Start(start))
+            {
+                string output = process.StandardOutput.ReadToEnd();
+                Assert.True(process.WaitForExit(30000));
+                Assert.Contains("shown at {X=20,Y=30,Width=333,Height=222}", output);
+            }
+        }
+
+        [Fact]
         public void FormTooLargeForWorkingAreaIsShrunkAndCentred()
         {
             string name = "FormTooLarge" + Guid.NewGuid().ToString("N");
