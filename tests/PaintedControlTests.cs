@@ -155,7 +155,7 @@ namespace utilUIDotNet.Tests
             using (ControlPictureBox picture = new ControlPictureBox())
             {
                 picture.ResourceImage = "mgr_folder_";
-                Assert.Same(utilUI.ResourceImageList.GetBitmap("mgr_folder_", Color.Empty), picture.Image);
+                Assert.Equal(new Size(16, 16), picture.Image.Size);
                 picture.TooltipText = "Folder";
                 Assert.Equal("Folder", picture.TooltipText);
             }

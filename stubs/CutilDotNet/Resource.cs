@@ -28,9 +28,10 @@ namespace CutilDotNet.Resource
             }
         }
 
+        /// <summary>A copy of the named image, for the caller to keep or dispose.</summary>
         public Bitmap GetBitmap(string name, Color transparencyColor)
         {
-            return this[AddResource(name, 16, 16, transparencyColor)];
+            return new Bitmap(this[AddResource(name, 16, 16, transparencyColor)]);
         }
 
         private static Bitmap Placeholder(int width, int height, Color transparencyColor)
