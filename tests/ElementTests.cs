@@ -157,6 +157,9 @@ namespace utilUIDotNet.Tests
 
                 host.Click(items[0]);
                 Assert.Equal(new[] { items[0] }, host.Tree.SelectedItems.Cast<object>().ToArray());
+                Ui.Raise(host.Tree, "OnMouseUp", Ui.LeftButton(5, host.Tree.Height - 5));
+                host.Idle();
+                Assert.Equal(new[] { items[0] }, host.Tree.SelectedItems.Cast<object>().ToArray());
 
                 host.Tree.SelectAllItems();
                 host.Idle();

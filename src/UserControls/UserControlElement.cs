@@ -1701,7 +1701,7 @@ public class UserControlElement : UserControlBase
     // Without a rectangle, every selected item gets SetSelection again with no modifier.
     foreach (object selectedItem in selectedItems)
     {
-      ((UserControlElementItemData)selectedItem).SetSelection(sendCallback: true, selected: false, UserControlElementItem.SelectedChangedEventArgs.States.MouseButtonLeft, UserControlElementItem.ModifierKeyState.None);
+      ((UserControlElementItemData)selectedItem).SetSelection(sendCallback: false, selected: true, UserControlElementItem.SelectedChangedEventArgs.States.MouseButtonLeft, UserControlElementItem.ModifierKeyState.None);
     }
   }
 
