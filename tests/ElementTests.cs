@@ -388,6 +388,10 @@ namespace utilUIDotNet.Tests
                 Assert.True(host.Tree.IsRectangleSelecting);
                 Assert.True(items[1].Selected && items[2].Selected && items[3].Selected);
                 Assert.False(items[0].Selected || items[4].Selected);
+                host.Tree.RectangleSelection(new Point(200, items[1].Location.Y + items[1].Size.Height - 2));
+                host.Idle();
+                Assert.True(items[1].Selected);
+                Assert.False(items[2].Selected || items[3].Selected);
                 host.Tree.RectangleSelectionEnd();
                 Assert.False(host.Tree.IsRectangleSelecting);
                 Assert.NotNull(host.Last<UserControlElement.RectangleSelectionEndEventArgs>());
