@@ -21,19 +21,6 @@ namespace utilUIDotNet.Tests
             }
         }
 
-        /// <summary>Pumps until the condition holds or the time is up.</summary>
-        public static bool WaitFor(Func<bool> condition, int milliseconds = 3000)
-        {
-            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
-            while (!condition())
-            {
-                if (DateTime.Now > end)
-                    return false;
-                Pump(1);
-            }
-            return true;
-        }
-
         /// <summary>Runs a message loop, as a program does, until the condition holds or the time is up.</summary>
         public static bool RunUntil(Func<bool> condition, int milliseconds = 3000)
         {

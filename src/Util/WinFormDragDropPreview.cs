@@ -15,8 +15,6 @@ namespace utilUIDotNet.Util
         private int count;
         private DragDropEffects effects;
 
-        public bool Visible => window != null && window.Visible;
-
         public void Create(Image imageItem, int countDragDropItems, DragDropEffects dragDropEffects)
         {
             Delete();

@@ -146,8 +146,6 @@ namespace CutilDotNet.Shell
             return string.Compare(Text, (other as ShellItem)?.Text, StringComparison.CurrentCultureIgnoreCase);
         }
 
-        public override string ToString() => Text;
-
         public static string GetRealPath(ShellItem item)
         {
             return item.Path;
