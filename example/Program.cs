@@ -17,7 +17,7 @@ namespace Example
             FormBase form = new FormBase { Name = "ExampleForm", Text = "utilUIDotNet example", FormState = ConfigState.All, HideOnClose = false };
             form.CallbackEvent += (sender, e) => Console.WriteLine("callback from " + sender.GetType().Name);
 
-            var panel = new FlowLayoutPanel { Dock = DockStyle.Fill, FlowDirection = FlowDirection.TopDown };
+            var panel = new FlowLayoutPanel { Dock = DockStyle.Fill, FlowDirection = FlowDirection.TopDown, WrapContents = false, AutoScroll = true };
             panel.Controls.Add(new ControlLabel { Text = "A FormBase with the library's controls", AutoSize = true });
             var name = new UserControlLabeledTextBox { Label = "Name", Width = 300 };
             name.Bind(new FieldString("a field's text"));

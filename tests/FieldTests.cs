@@ -144,8 +144,7 @@ namespace utilUIDotNet.Tests
                     new FieldKeyItem(new FieldString("two"), new FieldString("2")),
                 };
                 combo.Bind(field, items);
-                combo.LoadData();
-                Assert.Equal(1, combo.SelectedIndex);
+                Assert.Equal("two", combo.Text);
                 combo.SelectedIndex = 0;
                 Assert.Equal("1", field.DisplayValue);
 
@@ -281,6 +280,17 @@ namespace utilUIDotNet.Tests
                 Control longClient = longLabel.Controls.OfType<ControlComboBox>().Single();
                 Assert.Equal(longClient.Left, shortClient.Left);
                 Assert.True(shortClient.Left >= longLabel.LabelWidth - longLabel.MarginLeft - longLabel.MarginRight);
+            }
+        }
+
+        [Fact]
+        public void LabeledTextBoxSetReadOnlyGreysItsBox()
+        {
+            using (var labeled = new UserControlLabeledTextBox())
+            {
+                labeled.ReadOnly = true;
+                Control box = labeled.Controls.OfType<ControlTextBox>().Single();
+                Assert.Equal(utilUI.Colors.InActiveManagerBackground, box.BackColor);
             }
         }
     }

@@ -90,7 +90,8 @@ namespace utilUIDotNet.Tests
             view.SelectedNode = view.Nodes[0].Nodes[0];
             Assert.False(removable.Last());
 
-            // The add menu asks for a folder; the answer is the dialog's OK.
+            // The add menu asks for a folder; the dialog's OK with no folder chosen adds nothing.
+            view.SelectedNode = added;
             string asked = null;
             view.OnAddPathNode += (sender, e) => asked = e.Path;
             var timer = new Timer { Interval = 200 };
@@ -107,10 +108,9 @@ namespace utilUIDotNet.Tests
             timer.Start();
             view.OnAddRoot(view, EventArgs.Empty);
             timer.Dispose();
-            Assert.NotNull(asked);
-            Assert.Same(view.SelectedNode, view.Nodes[asked]);
+            Assert.Null(asked);
+            Assert.Same(added, view.SelectedNode);
 
-            view.SelectedNode = added;
             view.OnRemoveRoot(view, EventArgs.Empty);
             Assert.Equal(root, removed);
             Assert.DoesNotContain(added, view.Nodes.Cast<TreeNode>());
@@ -207,6 +207,36 @@ namespace utilUIDotNet.Tests
                 Assert.Equal(new Size(48, 24), thumbnail.Size);
                 Assert.NotNull(list.GetThumbNail(Path.Combine(root, "notes.txt")));
                 Assert.Null(list.GetThumbNail(Path.Combine(root, "missing.png")));
+            }
+        }
+    
+
+        [Fact]
+        public void FileListSwitchedWhileLoadingGivesEachFileItsOwnThumbnail()
+        {
+            string first = Path.Combine(root, "beta"), second = Path.Combine(root, "gamma");
+            foreach (var (folder, name, colour) in new[] { (first, "blue.png", Color.Blue), (second, "green.png", Color.Lime) })
+                using (Bitmap picture = new Bitmap(40, 40))
+                {
+                    using (Graphics g = Graphics.FromImage(picture))
+                        g.Clear(colour);
+                    picture.Save(Path.Combine(folder, name), ImageFormat.Png);
+                }
+            File.WriteAllText(Path.Combine(second, "a_notes.txt"), "no image");
+
+            using (ControlFileListView list = new ControlFileListView { ThumbNailSize = 48, FileFilter = "*.png;*.txt" })
+            {
+                form.Controls.Add(list);
+                form.Show();
+                bool loaded = false;
+                list.OnLoadComplete += (sender, e) => loaded = true;
+                list.FolderName = first;
+                list.FolderName = second;
+                Assert.True(Ui.RunUntil(() => loaded, 5000));
+                int Centre(string name) => ((Bitmap)list.LargeImageList.Images[list.Items.Cast<ListViewItem>()
+                    .Single(item => item.Text == name).ImageIndex]).GetPixel(24, 24).ToArgb();
+                Assert.NotEqual(Color.Blue.ToArgb(), Centre("a_notes.txt"));
+                Assert.Equal(Color.Lime.ToArgb(), Centre("green.png"));
             }
         }
     }

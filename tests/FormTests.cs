@@ -161,6 +161,22 @@ namespace utilUIDotNet.Tests
         }
 
         [Fact]
+        public void FormChildKeepsItsOwnSettingsApartFromFormDialog()
+        {
+            using (var config = new Config.UtConfig("FormDialog"))
+                config.ChgSize("size", new Size(301, 201));
+            using (var config = new Config.UtConfig("FormChild"))
+                config.ChgSize("size", new Size(302, 202));
+            using (FormChild child = new FormChild { FormState = ConfigState.Size })
+            {
+                child.Show();
+                Ui.Pump();
+                Assert.Equal(new Size(302, 202), child.Size);
+                child.Close();
+            }
+        }
+
+        [Fact]
         public void FormDialogShowCenteredCentresOnTheWorkingArea()
         {
             using (FormDialog dialog = new FormDialog { ShowCentered = true, Size = new Size(300, 200) })

@@ -165,11 +165,13 @@ namespace utilUIDotNet.Tests
                 ControlProgressBar bar = Find<ControlProgressBar>(splash, "controlProgressBar1");
                 ControlLabel copyright = Find<ControlLabel>(splash, "controlLabelCopyright");
                 splash.SetBackground("geo", "de");
+                Size first = splash.Size;
                 Assert.Equal(utilUI.DpiScale.ScaledValue(200), bar.Left);
                 Assert.Equal(utilUI.Colors.evnedexLightGray, copyright.ForeColor);
                 Assert.True(splash.Width > 0 && splash.Height > 0);
 
                 splash.SetBackground("unknown", "en");
+                Assert.Equal(first, splash.Size);
                 Assert.Equal(utilUI.DpiScale.ScaledValue(240), bar.Left);
                 Assert.Equal(utilUI.Colors.evnedexDarkGray, copyright.ForeColor);
                 Assert.Contains("invalid background", File.ReadAllText(AppLogging.LogFile));

@@ -218,7 +218,7 @@ namespace utilUIDotNet.Controls
         }
 
         /// <summary>
-        /// Items are matched on their FieldBase display value. When several match, the last one
+        /// Items are matched on their KeyField display value. When several match, the last one
         /// stays selected, and no match leaves nothing selected.
         /// </summary>
         public void Bind(FieldBase fieldBase, List<FieldKeyItem> fieldKeyItemList)
@@ -240,7 +240,7 @@ namespace utilUIDotNet.Controls
                 for (int i = 0; i < fieldKeyItemList.Count; i++)
                 {
                     this.Items.Add(fieldKeyItemList[i].FieldBase.DisplayValue);
-                    if (fieldKeyItemList[i].FieldBase.DisplayValue == fieldBase.DisplayValue)
+                    if (fieldKeyItemList[i].KeyField.DisplayValue == fieldBase.DisplayValue)
                     {
                         this.SelectedIndex = i;
                         found = true;

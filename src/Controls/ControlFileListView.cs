@@ -53,7 +53,8 @@ namespace utilUIDotNet.Controls
             }
             else
             {
-                // this is main thread!
+                // this is main thread! A cancelled run's image belongs to a list that was replaced.
+                if (myWorker_.CancellationPending) return;
                 LargeImageList.Images.Add(image);
                 // The image was just appended, so it is the last entry; index 0 stays the default
                 // thumbnail added by LoadItems.
@@ -224,6 +225,12 @@ namespace utilUIDotNet.Controls
 
         void myWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            // A cancelled run was replaced by a new list, which loads now.
+            if (e.Cancelled)
+            {
+                myWorker_.RunWorkerAsync(loadFileList_.ToArray());
+                return;
+            }
             if (OnLoadComplete != null)
             {
                 OnLoadComplete(this, new EventArgs());
@@ -283,7 +290,7 @@ namespace utilUIDotNet.Controls
 
         private void bwLoadImages_DoWork(object sender, DoWorkEventArgs e)
         {
-            if (myWorker_.CancellationPending) return;
+            if (myWorker_.CancellationPending) { e.Cancel = true; return; }
 
             string[] fileList = (string[])e.Argument;
 
@@ -292,9 +299,11 @@ namespace utilUIDotNet.Controls
             int index = 0;
             foreach (string fileName in fileList)
             {
+                if (myWorker_.CancellationPending) break;
                 im = GetThumbNail(fileName);
                 SetThumbnail(index++, im);
             }
+            e.Cancel = myWorker_.CancellationPending;
         }
 
 

@@ -62,14 +62,14 @@ namespace utilUIDotNet.Forms
 		{
 			this.SuspendLayout();
 			// 
-			// FormDialog
+			// FormChild
 			// 
 			this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 			this.ClientSize = new System.Drawing.Size(292, 266);
-			this.Name = "FormDialog";
+			this.Name = "FormChild";
 			this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
-			this.Text = "FormDialog";
+			this.Text = "FormChild";
 			this.ResumeLayout(false);
 
 		}

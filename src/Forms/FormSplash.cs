@@ -45,8 +45,7 @@ namespace utilUIDotNet.Forms
 			SetStyle(ControlStyles.UserPaint | ControlStyles.SupportsTransparentBackColor |
 				ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer, true);
 			InitializeComponent();
-			// Read after InitializeComponent. SetBackground halves this value before any image is
-			// scaled.
+			// Read after InitializeComponent. SetBackground halves it before any image is scaled.
 			scaleFactor = DpiScale.ScaleFactor;
 			bitmap = null;
 
@@ -355,9 +354,8 @@ namespace utilUIDotNet.Forms
                 image = Resources.ELITECAD_main_ar_en;
             }
             // Must run before SetBackgound, because GetScaledBitmap reads scaleFactor. A DPI
-            // factor of 1.5 draws images at 0.75. Each call halves it again, so a second call
-            // scales by a quarter.
-            scaleFactor /= 2.0;
+            // factor of 1.5 draws images at 0.75, on every call.
+            scaleFactor = DpiScale.ScaleFactor / 2.0;
             if (image != null)
             {
                 SetBackgound(image);

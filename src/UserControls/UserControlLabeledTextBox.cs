@@ -61,6 +61,7 @@ namespace utilUIDotNet.UserControls
             get { return this.userControlTextBoxLabeled.ReadOnly; }
             set {
                 this.userControlTextBoxLabeled.ReadOnly = value;
+                this.userControlTextBoxLabeled.UpdateBackColor();
             }
         }
 

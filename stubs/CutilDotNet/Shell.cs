@@ -116,7 +116,7 @@ namespace CutilDotNet.Shell
                 if (this == browser.DesktopItem)
                     SubFolders.Add(browser.ComputerItem);
                 if (!Directory.Exists(Path))
-                    return this == browser.DesktopItem;
+                    return expanded = this == browser.DesktopItem;
                 try
                 {
                     foreach (string directory in Directory.GetDirectories(Path).OrderBy(d => d, StringComparer.OrdinalIgnoreCase))

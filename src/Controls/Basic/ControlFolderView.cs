@@ -545,10 +545,11 @@ public class ControlFolderView : System.Windows.Forms.TreeView
       this.browserDialog.SelectedPath = @"C:\";
       if (this.browserDialog.ShowDialog(this) == DialogResult.OK)
       {
-        // AddRootNode returns null for paths the shell cannot resolve. In that case the selection
-        // is cleared and OnAddPathNode is still raised.
-        this.SelectedNode = this.AddRootNode(this.browserDialog.SelectedPath);
-        if (this.OnAddPathNode != null)
+        // AddRootNode returns null for paths the shell cannot resolve: then nothing is selected
+        // or raised.
+        TreeNode node = this.AddRootNode(this.browserDialog.SelectedPath);
+        if (node != null) this.SelectedNode = node;
+        if (node != null && this.OnAddPathNode != null)
         {
           this.OnAddPathNode(this, new AddPathNodeEventArgs(this.browserDialog.SelectedPath));
         } // End if
