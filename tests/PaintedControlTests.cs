@@ -56,6 +56,25 @@ namespace utilUIDotNet.Tests
         }
 
         [Fact]
+        public void ButtonClicksOncePerEnter()
+        {
+            using (Form form = new Form())
+            using (ControlButton button = new ControlButton { Size = new Size(91, 26) })
+            {
+                form.Controls.Add(button);
+                form.Show();
+                form.Activate();
+                button.Focus();
+                Ui.Pump();
+                int clicks = 0;
+                button.Click += (sender, e) => clicks++;
+                Ui.PressKeys(form, "Return");
+                Assert.Equal(1, clicks);
+                form.Close();
+            }
+        }
+
+        [Fact]
         public void ButtonShowsItsToolTipOnHover()
         {
             using (Form form = new Form())
@@ -146,6 +165,26 @@ namespace utilUIDotNet.Tests
                     Assert.Equal(Color.Blue.ToArgb(), painted.GetPixel(0, 10).ToArgb());
                 panel.BorderStyle = utilUIDotNet.Controls.BorderStyle.FixedSingle;
                 Assert.Equal(System.Windows.Forms.BorderStyle.FixedSingle, ((Panel)panel).BorderStyle);
+            }
+        }
+
+        [Fact]
+        public void LabelRepaintedInPartShowsItsTextWhereItWas()
+        {
+            using (ControlLabel label = new ControlLabel { Size = new Size(120, 20), Text = "Hello world", ForeColor = Color.Black, BackColor = Color.White })
+            using (Bitmap whole = Paint(label))
+            using (Bitmap part = Paint(label))
+            {
+                var rightHalf = new Rectangle(60, 0, 60, 20);
+                using (Graphics g = Graphics.FromImage(part))
+                {
+                    g.SetClip(rightHalf);
+                    Ui.Raise(label, "OnPaintBackground", new PaintEventArgs(g, rightHalf));
+                    Ui.Raise(label, "OnPaint", new PaintEventArgs(g, rightHalf));
+                }
+                for (int x = 0; x < 120; x++)
+                    for (int y = 0; y < 20; y++)
+                        Assert.Equal(whole.GetPixel(x, y), part.GetPixel(x, y));
             }
         }
 
@@ -359,6 +398,31 @@ namespace utilUIDotNet.Tests
                 Assert.Equal(5, view.ItemCount);
                 view.ClearListView();
                 Assert.Equal(0, view.ItemCount);
+                form.Close();
+            }
+        }
+    
+
+        [Fact]
+        public void ImageListViewItemsKeepTheirImageSizeShowTheirCaptionAndGoWithNothingSelected()
+        {
+            using (Form form = new Form())
+            using (UserControlImageListView view = new UserControlImageListView { Size = new Size(200, 90), EnableText = true })
+            {
+                form.Controls.Add(view);
+                form.Show();
+                for (int i = 0; i < 3; i++)
+                    using (Bitmap image = new Bitmap(32, 32))
+                        view.AddListItem(image.GetHbitmap(), Color.Empty, "Item " + i);
+                UserControlImageListViewItem item = view.Items[0];
+                Assert.Equal(new Size(32, 32), ((Image)view.ImageHashTable[item.ImageHandler]).Size);
+                ControlLabel caption = item.Controls.OfType<ControlLabel>().Single();
+                Assert.True(caption.Visible && caption.Top >= 32);
+                Assert.True(item.ClientRectangle.Contains(caption.Bounds));
+
+                Assert.Equal(-1, view.SelectedItem);
+                view.RemoveListItem(0);
+                view.ClearListView();
                 form.Close();
             }
         }

@@ -68,6 +68,17 @@ namespace utilUIDotNet.Tests
             found.Invoke(target, new object[] { args });
         }
 
+        /// <summary>Presses keys on the display as a person would (xdotool names: "Return", "shift+Down"),
+        /// into the window that has the focus, and runs the message loop until they arrive.</summary>
+        public static void PressKeys(Form form, params string[] keys)
+        {
+            Pump();
+            string focus = "windowfocus --sync " + form.Handle + " key --delay 20 ";
+            using (var xdotool = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("xdotool", focus + string.Join(" ", keys)) { UseShellExecute = false }))
+                xdotool.WaitForExit();
+            Pump(20);
+        }
+
         public static MouseEventArgs LeftButton(int x = 1, int y = 1) => new MouseEventArgs(MouseButtons.Left, 1, x, y, 0);
 
         /// <summary>Holds the modifier keys down for Control.ModifierKeys (Mono's X11 keyboard state).</summary>

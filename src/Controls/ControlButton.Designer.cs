@@ -15,7 +15,6 @@ namespace utilUIDotNet.Controls
 
             this.Paint += new System.Windows.Forms.PaintEventHandler(this.ControlButton_Paint);
             this.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.ControlButton_KeyPress);
-            this.KeyUp += new System.Windows.Forms.KeyEventHandler(this.ControlButton_KeyUp);
             this.MouseDown += new System.Windows.Forms.MouseEventHandler(this.ControlButton_MouseDown);
             this.MouseLeave += new System.EventHandler(this.ControlButton_MouseLeave);
             this.MouseHover += new System.EventHandler(this.ControlButton_MouseHover);

@@ -149,13 +149,8 @@ namespace utilUIDotNet.Controls
 
         private void ControlButton_KeyPress(object sender, KeyPressEventArgs e)
         {
-            // Enter goes through OnClick so OnButtonClick can still cancel it.
+            // Enter is handled here alone, through OnClick so OnButtonClick can still cancel it.
             if (e.KeyChar.CompareTo('\r') == 0) { OnClick(e); }
-        }
-
-        private void ControlButton_KeyUp(object sender, KeyEventArgs e)
-        {
-            if (e.KeyCode == Keys.Return) { OnClick(e); }
         }
 
         private void ControlButton_MouseHover(object sender, System.EventArgs e)

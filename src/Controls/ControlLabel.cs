@@ -98,7 +98,7 @@ namespace utilUIDotNet.Controls
 
         protected override void OnPaint(PaintEventArgs e)
         {
-            Rectangle b = e.ClipRectangle;
+            Rectangle b = this.ClientRectangle;
 
             if (this.style == ControlLabelStyle.HorizontalLine)
             {

@@ -286,14 +286,15 @@ namespace utilUIDotNet.UserControls.Basic
       UserControlImageListViewItem item = new UserControlImageListViewItem();
       // ParentView must be set first, because the ImageHandler and Text setters reach the shared
       // cache and EnableText through it. Transparence is set before ImageHandler so the cached
-      // bitmap is built with it.
+      // bitmap is built with it, and the size before both, as they fit the image and the caption
+      // into it.
       item.ParentView       = this;
       item.Transparence     = transparence;
-      item.ImageHandler     = hImage;
-      item.Text             = text;
       item.Margin           = new System.Windows.Forms.Padding(6);
       item.Width            = listViewItemWidth;
       item.Height           = listViewItemArea.Height;        
+      item.ImageHandler     = hImage;
+      item.Text             = text;
       // Right includes the current scroll offset, so the new item lines up right after the last
       // one even while the strip is scrolled.
       item.Left             = listViewItemArea.Right;
@@ -341,7 +342,7 @@ namespace utilUIDotNet.UserControls.Basic
       if ((imageListViewItem != null) && items.Contains(imageListViewItem))
       {
         // Removing the selected item moves the selection to the first item.
-        if ((SelectedItem < items.Count) && (items[SelectedItem] == imageListViewItem))
+        if ((SelectedItem >= 0) && (SelectedItem < items.Count) && (items[SelectedItem] == imageListViewItem))
         {
           SelectedItem = 0;
         }
