@@ -44,15 +44,33 @@ namespace utilUIDotNet.Tests
             return form;
         }
 
-        private static OdbcConnection OpenTable(string table)
+        private static OdbcConnection OpenTable(string table, params string[] names)
         {
+            if (names.Length == 0)
+                names = new[] { "first", "second" };
             OdbcConnection connection = new OdbcConnection(ConnectionString);
             connection.Open();
             using (OdbcCommand command = new OdbcCommand(
                 "drop table if exists " + table + "; create table " + table + " (id serial primary key, name text, amount integer);" +
-                "insert into " + table + " (name, amount) values ('first', 1), ('second', 2);", connection))
+                "insert into " + table + " (name, amount) values " + string.Join(", ", names.Select((name, i) => "('" + name + "', " + (i + 1) + ")")) + ";", connection))
                 command.ExecuteNonQuery();
             return connection;
+        }
+
+        private static UserControlOdbcDataGridView Grid(OdbcConnection connection, string table)
+        {
+            var grid = new UserControlOdbcDataGridView();
+            grid.DataAdapter.SelectCommand = new OdbcCommand("select id, name, amount from " + table + " order by id", connection);
+            grid.Fill();
+            grid.AddAllColumns();
+            return grid;
+        }
+
+        private static void SelectNames(UserControlOdbcDataGridView grid, params string[] names)
+        {
+            grid.GridView.ClearSelection();
+            foreach (DataGridViewRow row in grid.GridView.Rows)
+                row.Selected = names.Contains(row.Cells[1].Value as string);
         }
 
         private static List<string> Names(OdbcConnection connection, string table)
@@ -134,6 +152,62 @@ namespace utilUIDotNet.Tests
                 Ui.Raise(view, "OnCellValidating", accepted);
                 Assert.False(accepted.Cancel);
                 Assert.Equal(42, view[2, 0].Value);
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void OdbcGridDeletesTheSelectedRowsOfASortedOrFilteredGrid()
+        {
+            using (OdbcConnection connection = OpenTable("utilui_delete", "bolt M8", "washer", "nut M8", "bracket", "screw"))
+            using (UserControlOdbcDataGridView grid = Grid(connection, "utilui_delete"))
+            using (FormBase form = Host(grid, new List<DotNetCallbackArgs>()))
+            {
+                grid.GridView.Sort(grid.Columns["name"], System.ComponentModel.ListSortDirection.Ascending);
+                SelectNames(grid, "bracket", "nut M8");
+                Find<Button>(grid, "buttonDelete").PerformClick();
+                Assert.Equal(new[] { "bolt M8", "washer", "screw" }, Names(connection, "utilui_delete"));
+
+                ((DataTable)grid.GridView.DataSource).DefaultView.RowFilter = "name = 'washer'";
+                SelectNames(grid, "washer");
+                Find<Button>(grid, "buttonDelete").PerformClick();
+                Assert.Equal(new[] { "bolt M8", "screw" }, Names(connection, "utilui_delete"));
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void OdbcGridSavesAnEditLeftPendingByADeleteAndByTheTypeCheck()
+        {
+            using (OdbcConnection connection = OpenTable("utilui_pending", "first", "second", "third"))
+            using (UserControlOdbcDataGridView grid = Grid(connection, "utilui_pending"))
+            using (FormBase form = Host(grid, new List<DotNetCallbackArgs>()))
+            {
+                grid.Cell(1, 1).Value = "edited";
+                SelectNames(grid, "third");
+                Find<Button>(grid, "buttonDelete").PerformClick();
+                var typed = (DataGridViewCellValidatingEventArgs)Activator.CreateInstance(typeof(DataGridViewCellValidatingEventArgs),
+                    BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { 2, 0, "42" }, null);
+                Ui.Raise(grid.GridView, "OnCellValidating", typed);
+                Find<Button>(grid, "buttonUpdate").PerformClick();
+                Assert.Equal(new[] { "first", "edited" }, Names(connection, "utilui_pending"));
+                using (var amount = new OdbcCommand("select amount from utilui_pending where name = 'first'", connection))
+                    Assert.Equal(42, amount.ExecuteScalar());
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void OdbcGridFillsAgainAfterSorting()
+        {
+            using (OdbcConnection connection = OpenTable("utilui_resort"))
+            using (UserControlOdbcDataGridView grid = Grid(connection, "utilui_resort"))
+            using (FormBase form = Host(grid, new List<DotNetCallbackArgs>()))
+            {
+                grid.GridView.Sort(grid.Columns["name"], System.ComponentModel.ListSortDirection.Descending);
+                grid.Fill();
+                grid.AddAllColumns();
+                Assert.Equal(2, grid.Rows.Cast<DataGridViewRow>().Count(r => !r.IsNewRow));
                 form.Close();
             }
         }
@@ -224,6 +298,13 @@ namespace utilUIDotNet.Tests
 
                 names.Text = storage.EmptyText;
                 Assert.False(Find<ControlFlatButton>(storage, "controlFlatButtonSave").Enabled);
+
+                names.SelectedIndex = 1;
+                count = sent.Count;
+                storage.RemoveItem("beta");
+                storage.ClearItems();
+                Assert.Equal(count, sent.Count);
+                Assert.False(Find<ControlFlatButton>(storage, "controlFlatButtonDelete").Enabled);
                 form.Close();
             }
         }

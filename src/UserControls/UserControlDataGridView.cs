@@ -202,6 +202,9 @@ namespace utilUIDotNet.UserControls
             // nothing from the previous load.
             dataTable.RejectChanges();
 
+            // A sort or filter of the old columns would outlive them in the default view.
+            dataTable.DefaultView.Sort = "";
+            dataTable.DefaultView.RowFilter = "";
             dataTable.Columns.Clear();
             dataTable.Clear();
 
@@ -216,17 +219,28 @@ namespace utilUIDotNet.UserControls
             if( Delete() )
             {
                 // On failure the pending deletions stay in the table, so a later attempt can send
-                // them again.
-                dataTable.AcceptChanges();
+                // them again. Other pending edits were not sent and stay pending.
+                AcceptRows( DataViewRowState.Deleted );
             }
         }
         void buttonUpdate_Click( object sender, EventArgs e )
         {
+            // The cell being edited, and the row edit that the type check writes into, end first,
+            // so that their values are among the changes.
+            dataGridView.EndEdit();
+            if( dataGridView.DataSource != null ) BindingContext[dataGridView.DataSource].EndCurrentEdit();
             // Only added and modified rows are sent; deletions go through the delete button.
             // GetChanges returns null when nothing changed.
             if( Update( dataTable.GetChanges( DataRowState.Added | DataRowState.Modified ) ) )
             {
-                dataTable.AcceptChanges();
+                AcceptRows( DataViewRowState.Added | DataViewRowState.ModifiedCurrent );
+            }
+        }
+        private void AcceptRows( DataViewRowState sent )
+        {
+            foreach( DataRow row in dataTable.Select( null, null, sent ) )
+            {
+                row.AcceptChanges();
             }
         }
 

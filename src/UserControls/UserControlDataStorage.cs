@@ -278,7 +278,11 @@ namespace utilUIDotNet.UserControls
 		{
 			if (value != null && value.Length > 0)
 			{
+				// As with SelectedText, a selection that the change moves sends no Load.
+				preventSelectionChanged = true;
 				Items.Remove(value);
+				UpdateButtons();
+				preventSelectionChanged = false;
 			}
 		}
 
@@ -290,7 +294,10 @@ namespace utilUIDotNet.UserControls
 		/// </summary>
 		public void ClearItems()
 		{
+			preventSelectionChanged = true;
 			Items.Clear();
+			UpdateButtons();
+			preventSelectionChanged = false;
 		}
 
 		// -------------------------------------------------------------------//

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using System.Windows.Forms;
 
 using System.Data.Odbc;
@@ -39,10 +40,12 @@ namespace utilUIDotNet.UserControls
         #region Delete
         protected override bool Delete()
         {
-            foreach( DataGridViewRow row in GridView.SelectedRows )
+            // The rows behind the selected grid rows, taken before any is deleted: the grid's order
+            // is the sorted or filtered view's, and deleting shifts the rows after it. The empty new
+            // row has none.
+            foreach( DataRow row in GridView.SelectedRows.Cast<DataGridViewRow>().Select( r => r.DataBoundItem ).OfType<DataRowView>().Select( v => v.Row ).ToList() )
             {
-                // The grid row index is used as the table row position.
-                dataTable.Rows[row.Index].Delete();
+                row.Delete();
             }
 
             return Update( dataTable.GetChanges( System.Data.DataRowState.Deleted | System.Data.DataRowState.Detached ) );
