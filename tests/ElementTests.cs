@@ -130,6 +130,11 @@ namespace utilUIDotNet.Tests
                 host.Apply(() => host.Tree.LevelShifting = 30);
                 host.Idle();
                 Assert.True(items[1].GetTextItem(0).Left + items[1].Location.X > indent);
+
+                host.Apply(() => host.Tree.Items.Clear());
+                host.Idle();
+                Assert.Equal(0, host.Tree.AllItemList.Count);
+                Assert.False(items[0].Visible);
             }
         }
 
@@ -205,6 +210,59 @@ namespace utilUIDotNet.Tests
         }
 
         [Fact]
+        public void KeysPressedOnTheDisplayMoveAndExtendTheSelectionAndNoCharacterSearchesNothing()
+        {
+            using (var host = new TreeHost())
+            {
+                var items = host.Fill();
+                host.Click(items[1]);
+                items[1].Control.Focus();
+                Ui.PressKeys(host.Form, "Down");
+                host.Idle();
+                Assert.True(items[2].Selected && !items[1].Selected);
+                Ui.PressKeys(host.Form, "shift+Down");
+                host.Idle();
+                Assert.True(items[2].Selected && items[3].Selected);
+
+                host.Click(items[5]);
+                items[5].Control.Focus();
+                Ui.PressKeys(host.Form, "Left", "End");
+                host.Idle();
+                Assert.Equal(new object[] { items[5] }, host.Tree.SelectedItems.Cast<object>().ToArray());
+            }
+        }
+
+        [Fact]
+        public void TheWheelScrollsALongTreeAndCollapsingWhileScrolledKeepsRowsInView()
+        {
+            using (var host = new TreeHost())
+            {
+                var groups = new List<UserControlElementTreeDefaultItemData>();
+                host.Apply(() =>
+                {
+                    for (int g = 0; g < 60; g++)
+                    {
+                        groups.Add(host.Item("Group " + g));
+                        host.Tree.Items.Add(groups[g]);
+                        for (int i = 0; i < 4; i++)
+                            groups[g].Items.Add(host.Item("Item " + g + "." + i));
+                    }
+                });
+                host.Idle();
+                host.Click(groups[0]);
+                Cursor.Position = host.Tree.PointToScreen(new Point(50, 50));
+                Ui.TurnWheel(host.Form, 10);
+                host.Idle();
+                Assert.True(groups[0].Location.Y < 0);
+
+                host.Apply(() => groups.ForEach(group => group.Expanded = false));
+                host.Idle();
+                Assert.True(groups[59].Visible);
+                Assert.InRange(groups[59].Location.Y, 0, host.Tree.ClientSize.Height - groups[59].Size.Height);
+            }
+        }
+
+        [Fact]
         public void ItemsExpandAndCollapseByClickDoubleClickAndKeys()
         {
             using (var host = new TreeHost())
@@ -263,7 +321,7 @@ namespace utilUIDotNet.Tests
                 box.Text = "Dropped";
                 Ui.Raise(box, "OnKeyDown", new KeyEventArgs(Keys.Escape));
                 host.Idle();
-                Assert.NotNull(host.Last<UserControlElementItem.TextItemEditAbortedEventArgs>());
+                Assert.Equal(0, host.Last<UserControlElementItem.TextItemEditAbortedEventArgs>().Index);
                 Assert.Equal("Library", text.Text);
 
                 var locked = items[5].GetTextItem(0);
@@ -311,11 +369,14 @@ namespace utilUIDotNet.Tests
                 host.Click(items[4], button: MouseButtons.Right);
                 Assert.True(menu.Visible);
                 Assert.True(items[4].Selected);
+                items[4].Highlightable = true;
+                items[4].Highlighted = true;
                 rename.PerformClick();
                 host.Idle();
                 var executed = host.Sent.OfType<ElementCallbackArgs>().LastOrDefault(a => a.GetType().Name.StartsWith("ExecuteToolStripDropDownItem"));
                 Assert.NotNull(executed);
                 menu.Close();
+                Assert.False(items[4].Highlighted);
             }
         }
 
@@ -337,7 +398,7 @@ namespace utilUIDotNet.Tests
                 Control item = items[4].Control;
                 Cursor.Position = item.PointToScreen(new Point(items[4].GetTextItem(0).Left + 3, item.Height / 2));
                 Ui.Raise(item, "OnMouseHover", EventArgs.Empty);
-                Assert.NotNull(host.Last<UserControlElementItem.ToolTipEventArgs>());
+                Assert.Same(host.Tree.ToolTipItemData, host.Last<UserControlElementItem.ToolTipEventArgs>().ToolTip);
                 Assert.Equal("Library of parts", FormToolTip.ToolTip.ToolTipText);
                 FormToolTip.ToolTip.Hide();
             }
@@ -395,7 +456,23 @@ namespace utilUIDotNet.Tests
                 host.Tree.RectangleSelectionEnd();
                 Assert.False(host.Tree.IsRectangleSelecting);
                 Assert.NotNull(host.Last<UserControlElement.RectangleSelectionEndEventArgs>());
+
+                // Straight down: a rectangle no wider than a line.
+                host.Tree.RectangleSelection(new Point(60, items[0].Location.Y + 2));
+                host.Tree.RectangleSelection(new Point(60, items[2].Location.Y + 4));
+                host.Idle();
+                Assert.True(host.Tree.IsRectangleSelecting);
+                host.Tree.RectangleSelectionEnd();
             }
+        }
+
+        private static uint tableHandle = 1;
+
+        private static UserControlElementTableItemData Cell(string text)
+        {
+            var data = new UserControlElementTableItemData { DataHandle = tableHandle++, TextCount = 1 };
+            data.GetTextItem(0).Text = text;
+            return data;
         }
 
         [Fact]
@@ -404,25 +481,18 @@ namespace utilUIDotNet.Tests
             using (var form = new Form { Size = new Size(400, 300) })
             using (var table = new UserControlElementTable { Dock = DockStyle.Fill, ColumnHeight = 20, RowWidth = 60 })
             {
-                uint handle = 1;
-                Func<string, UserControlElementTableItemData> cell = text =>
-                {
-                    var data = new UserControlElementTableItemData { DataHandle = handle++, TextCount = 1 };
-                    data.GetTextItem(0).Text = text;
-                    return data;
-                };
                 form.Controls.Add(table);
                 table.BeginUpdate();
-                var rows = cell("rows");
+                var rows = Cell("rows");
                 table.Rows.Add(rows);
-                rows.Items.Add(cell("Row 1"));
-                rows.Items.Add(cell("Row 2"));
-                var columns = new[] { cell("Width"), cell("Height") };
+                rows.Items.Add(Cell("Row 1"));
+                rows.Items.Add(Cell("Row 2"));
+                var columns = new[] { Cell("Width"), Cell("Height") };
                 foreach (var column in columns)
                 {
                     table.Columns.Add(column);
-                    column.Items.Add(cell(column.GetTextItem(0).Text + " 1"));
-                    column.Items.Add(cell(column.GetTextItem(0).Text + " 2"));
+                    column.Items.Add(Cell(column.GetTextItem(0).Text + " 1"));
+                    column.Items.Add(Cell(column.GetTextItem(0).Text + " 2"));
                 }
                 table.EndUpdate();
                 form.Show();
@@ -445,6 +515,61 @@ namespace utilUIDotNet.Tests
                 table.ShowColumns = false;
                 Ui.RunUntil(() => false, 100);
                 Assert.True(columns[0].Items[0].Location.Y < top);
+                form.Close();
+            }
+        }
+    
+
+        [Fact]
+        public void TableScrollsToARowByMakeVisiblePageDownAndTheWheelAndKeepsItsRowHeadersClear()
+        {
+            using (var form = new Form { Size = new Size(250, 250) })
+            using (var table = new UserControlElementTable { Dock = DockStyle.Fill, ColumnHeight = 20, RowWidth = 60 })
+            {
+                table.UpdateSelected += (item, selected) => { table.BeginUpdate(); item.Selected = selected; table.EndUpdate(); };
+                form.Controls.Add(table);
+                form.Show();
+                table.BeginUpdate();
+                var rows = Cell("#");
+                table.Rows.Add(rows);
+                var columns = new[] { Cell("Width"), Cell("Height"), Cell("Depth") };
+                for (int r = 0; r < 30; r++)
+                    rows.Items.Add(Cell("Row " + r));
+                foreach (var column in columns)
+                {
+                    table.Columns.Add(column);
+                    for (int r = 0; r < 30; r++)
+                        column.Items.Add(Cell(column.GetTextItem(0).Text + " " + r));
+                }
+                table.EndUpdate();
+                Action idle = () => Ui.RunUntil(() => false, 100);
+                idle();
+
+                Assert.True(table.MakeVisible(rows.Items[28].DataHandle, MoveItem.Normal));
+                idle();
+                Assert.True(rows.Items[28].Visible);
+                table.MakeVisible(rows.Items[0].DataHandle, MoveItem.Normal);
+                idle();
+                Assert.Equal(0, table.VerticalScrollPosition);
+
+                var start = columns[0].Items[2];
+                Ui.Raise(start.Control, "OnMouseClick", Ui.LeftButton(5, 5));
+                start.Control.Focus();
+                Ui.PressKeys(form, "Next");
+                idle();
+                var paged = table.SelectedItems.LastItem;
+                Assert.True(paged.IsFullyVisible);
+                Assert.True(paged.Location.Y + 2 * paged.Size.Height >= table.DisplayRectangle.Bottom);
+
+                Cursor.Position = table.PointToScreen(new Point(120, 100));
+                Ui.TurnWheel(form, 2);
+                idle();
+                Assert.True(table.VerticalScrollPosition > 0);
+
+                HScrollBar bar = table.Controls.OfType<HScrollBar>().Single();
+                Ui.Raise(bar, "OnScroll", new ScrollEventArgs(ScrollEventType.SmallIncrement, 0, bar.SmallChange));
+                idle();
+                Assert.All(columns.Where(column => column.Visible), column => Assert.True(column.Location.X >= table.DisplayRectangle.Left));
                 form.Close();
             }
         }

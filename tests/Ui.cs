@@ -69,14 +69,18 @@ namespace utilUIDotNet.Tests
         }
 
         /// <summary>Presses keys on the display as a person would (xdotool names: "Return", "shift+Down"),
-        /// into the window that has the focus, and runs the message loop until they arrive.</summary>
-        public static void PressKeys(Form form, params string[] keys)
+        /// into the form's focused control, and runs the message loop of a program while they arrive.</summary>
+        public static void PressKeys(Form form, params string[] keys) => XdoTool(form, "key --delay 20 " + string.Join(" ", keys));
+
+        /// <summary>Turns the mouse wheel on the display where the mouse pointer is (a negative count turns it up).</summary>
+        public static void TurnWheel(Form form, int notches) => XdoTool(form, "click --repeat " + Math.Abs(notches) + " " + (notches > 0 ? 5 : 4));
+
+        private static void XdoTool(Form form, string command)
         {
             Pump();
-            string focus = "windowfocus --sync " + form.Handle + " key --delay 20 ";
-            using (var xdotool = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("xdotool", focus + string.Join(" ", keys)) { UseShellExecute = false }))
+            using (var xdotool = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("xdotool", "windowfocus --sync " + form.Handle + " " + command) { UseShellExecute = false }))
                 xdotool.WaitForExit();
-            Pump(20);
+            RunUntil(() => false, 300);
         }
 
         public static MouseEventArgs LeftButton(int x = 1, int y = 1) => new MouseEventArgs(MouseButtons.Left, 1, x, y, 0);

@@ -160,7 +160,8 @@ namespace utilUIDotNet.Forms
             this.MaximizeBox = false;
             this.MinimizeBox = false;
             this.Name = "FormSelectionRectangle";
-            this.ShowIcon = false;
+            // ShowIcon stays true: Mono frames a window without an icon as a dialog, and a selection
+            // narrower than that frame gets a negative size that X11 refuses.
             this.ShowInTaskbar = false;
             this.ResumeLayout(false);
 

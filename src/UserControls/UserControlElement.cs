@@ -658,12 +658,8 @@ public class UserControlElement : UserControlBase
 
   private void contextMenuStripItem_Closed(object sender, ToolStripDropDownClosedEventArgs e)
   {
-    ToolStripDropDownItem toolStripDropDownItem = sender as ToolStripDropDownItem;
-    if (toolStripDropDownItem == null)
-    {
-      return;
-    }
-    ContextMenuStrip parent = GetParent(toolStripDropDownItem);
+    // The sender is the context menu that closed.
+    ContextMenuStrip parent = sender as ContextMenuStrip;
     if (parent == null || parent.Tag == null)
     {
       return;
@@ -1343,9 +1339,9 @@ public class UserControlElement : UserControlBase
       startPoint.Y = 0;
     }
     // This normalises the rectangle so Width and Height are never negative whichever way the
-    // pointer moved from the anchor.
-    selectionRect.Width = Math.Abs(startPoint.X - selectionRect.X);
-    selectionRect.Height = Math.Abs(startPoint.Y - selectionRect.Y);
+    // pointer moved from the anchor, nor below one pixel: a window of width 0 is refused.
+    selectionRect.Width = Math.Max(1, Math.Abs(startPoint.X - selectionRect.X));
+    selectionRect.Height = Math.Max(1, Math.Abs(startPoint.Y - selectionRect.Y));
     if (startPoint.X < selectionRect.X)
     {
       selectionRect.X = startPoint.X;
@@ -1516,6 +1512,11 @@ public class UserControlElement : UserControlBase
     UserControlElementItemData selectedItemData = null;
     UserControlElementItemData foundItemData = null;
     char keyChar = Convert.ToChar(API.MapVirtualKey(keyValue, 2u));
+    // A key without a character (an arrow, Home, End) is no search.
+    if (keyChar == '\0')
+    {
+      return;
+    }
     bool isNewString = true;
     DateTime now = DateTime.Now;
     if (navigateToIsNewChar)

@@ -1858,7 +1858,7 @@ namespace utilUIDotNet.UserControls
         }
         public class ToolTipEventArgs : ElementCallbackArgs
         {
-            public UserControlElement.ToolTipData ToolTip { get => ToolTip; }
+            public UserControlElement.ToolTipData ToolTip { get => Element.ToolTipItemData; }
             public ToolTipEventArgs(UserControlElement element) : base(element) { }
         }
 
@@ -1882,6 +1882,24 @@ namespace utilUIDotNet.UserControls
         protected virtual void ProtectedActivateItem()
         {
             ItemData.SelectItemNow();
+        }
+
+        /// <summary>
+        /// The arrow and page keys move the selection (ChgSelectionOnKeyDown) instead of the focus.
+        /// </summary>
+        protected override bool IsInputKey(Keys keyData)
+        {
+            switch (keyData & Keys.KeyCode)
+            {
+                case Keys.Up:
+                case Keys.Down:
+                case Keys.Left:
+                case Keys.Right:
+                case Keys.PageUp:
+                case Keys.PageDown:
+                    return true;
+            }
+            return base.IsInputKey(keyData);
         }
 
         /// <summary>

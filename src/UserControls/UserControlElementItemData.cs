@@ -835,12 +835,12 @@ namespace utilUIDotNet.UserControls
                 }
                 if (this.Location.Y >= 0)
                 {
-                    // Strict check: Y 10 and height 20 in a display height of 30 end at 30 and do
-                    // not count as fully visible; height 19 would.
+                    // Strict check: Y 10 and height 20 in a display rectangle ending at 30 end at 30
+                    // and do not count as fully visible; height 19 would.
                     if (this.Size.Height > 0)
                     {
-                        // it should be smaller than the height but bigger than 0
-                        if ((this.Location.Y + this.Size.Height) < this.ParentElement.DisplayRectangle.Height)
+                        // it should end above the display rectangle's bottom
+                        if ((this.Location.Y + this.Size.Height) < this.ParentElement.DisplayRectangle.Bottom)
                         {
                             return true;
                         }
@@ -1975,15 +1975,16 @@ namespace utilUIDotNet.UserControls
                     // The counter drops before any callback, so handlers already see the reduced
                     // EditMode.
                     this.ItemData.EditModeInc = false;
+                    // Both the save and the abort callback carry the text item's index.
+                    for (int i = 0; i < this.ItemData.TextCount; i++)
+                    {
+                        if (this.ItemData.GetTextItem(i) == this)
+                        {
+                            index = i;
+                        }
+                    }
                     if (save)
                     {
-                        for (int i = 0; i < this.ItemData.TextCount; i++)
-                        {
-                            if (this.ItemData.GetTextItem(i) == this)
-                            {
-                                index = i;
-                            }
-                        }
                         if (index >= 0)
                         {
                             UserControlElementItem control = this.ItemData.Control;

@@ -888,9 +888,9 @@ namespace utilUIDotNet.UserControls {
                     rceti1.Size = new Size(rceti1.Size.Width, colHeight);
                     itemWidth = rceti1.ItemWidth;
 
-                    // A column counts as visible when any part of it overlaps the display area
-                    // horizontally. Its cells must still fit vertically.
-                    visible = ((basePoint.X + rceti1.Size.Width) >= this.displayRectangle.Left && basePoint.X < this.displayRectangle.Right);
+                    // A column counts as visible when it starts inside the display area, so none
+                    // is drawn over the row headers. Its cells must still fit vertically.
+                    visible = (basePoint.X >= this.displayRectangle.Left && basePoint.X < this.displayRectangle.Right);
                     point.X = basePoint.X;
                     currentSize.Width = rceti1.Size.Width;
 
@@ -1208,11 +1208,25 @@ namespace utilUIDotNet.UserControls {
         }
         /// <summary>
         /// Initiates a method to make the selected node visible.
-        /// Not yet Implemented
         /// </summary>
         /// <param name="itemData"><seealso cref="UserControlElementItemData"/></param>
         /// <param name="moveNode"><seealso cref="MoveItem"/></param>
         private void MakeNodeVisibleScrollToNode(UserControlElementItemData itemData, MoveItem moveNode) {
+            if (itemData == null || moveNode == MoveItem.None) {
+                return;
+            }
+            // Item positions follow the applied position vScrollPosition. Top and Bottom put the
+            // item at that edge of the display rectangle; Normal scrolls only an item outside it,
+            // to the nearer edge. RefreshElement clamps the new position.
+            int above = this.displayRectangle.Top - itemData.Location.Y;
+            int below = itemData.Location.Y + itemData.Size.Height - this.displayRectangle.Bottom;
+            if (moveNode == MoveItem.Top || (moveNode == MoveItem.Normal && above > 0)) {
+                vScrollPositionNew = vScrollPosition - above;
+            }
+            else if (moveNode == MoveItem.Bottom || (moveNode == MoveItem.Normal && below > 0)) {
+                vScrollPositionNew = vScrollPosition + below;
+            }
+            this.Refresh();
         }
         /// <summary>
         /// The refresh method for the event handlers accept and callback 

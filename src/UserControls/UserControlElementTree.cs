@@ -28,7 +28,7 @@ namespace utilUIDotNet.UserControls
         private Size size;
 
         /// <summary>
-        /// AutoScrollPosition at the last layout, so components are zero or negative.
+        /// The scroll bars' offset at the last layout, so components are zero or negative.
         /// </summary>
         private Point scrollPositionNew;
         private bool scrollBarReCalc;
@@ -539,6 +539,14 @@ namespace utilUIDotNet.UserControls
                     }
                 }
 
+                // Content that shrank below the offset (items collapsed or removed while scrolled
+                // down) brings the offset back inside it.
+                int maxScrollValue = Math.Max(0, AutoScrollMinSize.Height - ClientSize.Height);
+                if (VerticalScroll.Value > maxScrollValue)
+                {
+                    VerticalScroll.Value = maxScrollValue;
+                }
+
                 // Scroll values are positive and scroll positions negative, so a zero sum means
                 // they agree. Example: Value 40 and position -40 leave the position untouched.
                 if (VerticalScroll.Value + scrollPositionNew.Y != 0 || HorizontalScroll.Value + scrollPositionNew.X != 0)
@@ -716,16 +724,19 @@ namespace utilUIDotNet.UserControls
             // InitializeComponent finds it null and skips layout.
             if (notifyUpdateList != null)
             {
+                // The offset is read from the scroll bars: Mono derives AutoScrollPosition from the
+                // overridden DisplayRectangle, whose Y is always 0.
+                Point scrollBarPosition = new Point(-HorizontalScroll.Value, -VerticalScroll.Value);
                 if ((size != ClientSize) || scrollBarReCalc ||
                         (notifyUpdateList.Count > 0) ||
-                        !AutoScrollPosition.Equals(scrollPositionNew))
+                        !scrollBarPosition.Equals(scrollPositionNew))
                 {
                     heightChanged = !(size.Height == ClientSize.Height);
                     widthChanged = !(size.Width == ClientSize.Width);
                     // A pending recalculation stays set. Otherwise a scroll offset change since
                     // the last pass sets it.
-                    scrollBarReCalc = scrollBarReCalc ? scrollBarReCalc : !AutoScrollPosition.Equals(scrollPositionNew);
-                    scrollPositionNew = AutoScrollPosition;
+                    scrollBarReCalc = scrollBarReCalc ? scrollBarReCalc : !scrollBarPosition.Equals(scrollPositionNew);
+                    scrollPositionNew = scrollBarPosition;
                     // Captured before UpdateAutoHeight. A client size change made there differs
                     // from this value and causes another layout pass.
                     size = ClientSize;

@@ -243,10 +243,14 @@ namespace utilUIDotNet.UserControls
             List<UserControlElementItemData> removingItems = new List<UserControlElementItemData>();
             foreach (UserControlElementTreeItemData itemData in this)
             {
+                // The direct items go too, as in RemoveRange.
+                this.HideTreePart(itemData);
+                removingItems.Add(itemData);
                 this.GetChildsCollection(itemData.Items, ref removingItems);
+                itemData.ParentCollection = null;
             }
-            // The null item means no single subtree root. The list holds the descendants of the
-            // direct items.
+            // The null item means no single subtree root. The list holds the direct items and
+            // their descendants.
             this.NotifyUpdate(new UserControlElement.NotifyUpdateRemoveList(null, removingItems));
 
             this.list.Clear();
