@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using utilUIDotNet.Controls;
+using utilUIDotNet.Controls.Basic;
 using utilUIDotNet.Forms;
 using utilUIDotNet.UserControls;
 
@@ -24,6 +25,9 @@ namespace Example
             panel.Controls.Add(name);
             panel.Controls.Add(Tree());
             form.Controls.Add(panel);
+            var strip = new ControlToolStrip { Dock = DockStyle.Top };
+            strip.AddItem(new ControlToolStripButtonData(1, null, "Hello", "Says hello", data => Console.WriteLine("clicked Hello"), null));
+            form.Controls.Add(strip);
 
             // "--close-after N": closes after N seconds (saving the window's bounds), for a run without a person.
             if (args.Length == 2 && args[0] == "--close-after")

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
@@ -423,6 +424,82 @@ namespace utilUIDotNet.Tests
                 Assert.Equal(-1, view.SelectedItem);
                 view.RemoveListItem(0);
                 view.ClearListView();
+                form.Close();
+            }
+        }
+    
+
+        private static void Click(Form form, ToolStripItem item)
+        {
+            // A split button is clicked on its button part, left of its arrow.
+            int x = item is ToolStripSplitButton ? item.Bounds.Width / 4 : item.Bounds.Width / 2;
+            Ui.ClickAt(form, item.GetCurrentParent(), new Point(item.Bounds.X + x, item.Bounds.Y + item.Bounds.Height / 2));
+        }
+
+        [Fact]
+        public void ToolStripMadeFromDataCallsTheClickedOfEachItem()
+        {
+            using (Form form = new Form { Size = new Size(600, 200) })
+            using (ControlToolStrip strip = new ControlToolStrip())
+            {
+                var clicked = new List<int>();
+                Action<ControlToolStripItemData> say = data => clicked.Add(data.Command);
+                var dropDown = new ControlToolStripButtonDropdownData(5, null, "More", "", 50);
+                var copy = new ControlToolStripButtonData(51, null, "Copy", "", say, null) { GroupId = 50 };
+                var split = new ControlToolStripButtonSplitData(6, null, "Zoom", "", 60) { DefaultChildId = 62 };
+                var combo = new ControlToolStripComboBoxData(8, "Scale") { Clicked = say };
+                combo.Items.AddRange(new[] { "1:50", "1:100", "1:200" });
+                foreach (var data in new ControlToolStripItemData[] { new ControlToolStripButtonData(1, null, "Open", "Opens", say, null),
+                    new ControlToolStripSeparatorData(2), dropDown, copy, split, new ControlToolStripButtonData(61, null, "In", "", say, null) { GroupId = 60 },
+                    new ControlToolStripButtonData(62, null, "Out", "", say, null) { GroupId = 60 }, combo })
+                    strip.AddItem(data);
+                form.Controls.Add(strip);
+                form.Show();
+                Assert.Equal(5, strip.Items.Count);
+                Assert.Same(copy.Item, ((ToolStripDropDownItem)dropDown.Item).DropDownItems[0]);
+                Assert.Equal("Opens", strip.Items[0].ToolTipText);
+
+                Click(form, strip.Items[0]);
+                Click(form, dropDown.Item);
+                Click(form, copy.Item);
+                Click(form, split.Item);
+                ((ToolStripComboBox)combo.Item).SelectedIndex = 2;
+                Assert.Equal(new[] { 1, 51, 62, 8 }, clicked);
+                Assert.Equal("1:200", combo.SelectedItem);
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void ToolStripTogglesOfAGroupSwapAndCanExecuteIsAskedWhenIdle()
+        {
+            using (Form form = new Form { Size = new Size(400, 200) })
+            using (ControlToolStrip strip = new ControlToolStrip())
+            {
+                bool can = false;
+                var open = new ControlToolStripButtonData(1, null, "Open", "", null, data => can);
+                var left = new ControlToolStripButtonToggleData(3, null, "Left", "", 7, true);
+                var right = new ControlToolStripButtonToggleData(4, null, "Right", "", 7, false);
+                var grid = new ControlToolStripButtonToggleData(5, null, "Grid", "", 8, false);
+                foreach (var data in new ControlToolStripItemData[] { open, left, right, grid })
+                    strip.AddItem(data);
+                form.Controls.Add(strip);
+                form.Show();
+                Assert.False(open.Item.Enabled);
+                Assert.True(((ToolStripButton)left.Item).Checked);
+
+                Click(form, right.Item);
+                Assert.True(right.Checked && ((ToolStripButton)right.Item).Checked);
+                Assert.False(left.Checked || ((ToolStripButton)left.Item).Checked);
+                Click(form, right.Item);
+                Assert.True(right.Checked);
+                Click(form, grid.Item);
+                Assert.True(grid.Checked);
+                Click(form, grid.Item);
+                Assert.False(grid.Checked);
+
+                can = true;
+                Assert.True(Ui.RunUntil(() => open.Item.Enabled));
                 form.Close();
             }
         }

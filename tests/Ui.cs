@@ -75,6 +75,13 @@ namespace utilUIDotNet.Tests
         /// <summary>Turns the mouse wheel on the display where the mouse pointer is (a negative count turns it up).</summary>
         public static void TurnWheel(Form form, int notches) => XdoTool(form, "click --repeat " + Math.Abs(notches) + " " + (notches > 0 ? 5 : 4));
 
+        /// <summary>Clicks the left mouse button on the display at a point of the control.</summary>
+        public static void ClickAt(Form form, Control control, System.Drawing.Point point)
+        {
+            point = control.PointToScreen(point);
+            XdoTool(form, "mousemove " + point.X + " " + point.Y + " click 1");
+        }
+
         private static void XdoTool(Form form, string command)
         {
             Pump();
