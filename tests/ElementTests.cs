@@ -561,6 +561,7 @@ namespace utilUIDotNet.Tests
                 Assert.True(paged.IsFullyVisible);
                 Assert.True(paged.Location.Y + 2 * paged.Size.Height >= table.DisplayRectangle.Bottom);
 
+                Assert.Equal(0, table.VerticalScrollPosition);
                 Cursor.Position = table.PointToScreen(new Point(120, 100));
                 Ui.TurnWheel(form, 2);
                 idle();
