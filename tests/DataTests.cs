@@ -66,6 +66,14 @@ namespace utilUIDotNet.Tests
             return grid;
         }
 
+        /// <summary>Mono's grid does not raise CellValidating for typed text: the tests raise it with
+        /// these arguments, as the grid does when the edit of a cell (row 0, column 2) ends.</summary>
+        private static DataGridViewCellValidatingEventArgs Typed(string text)
+        {
+            return (DataGridViewCellValidatingEventArgs)Activator.CreateInstance(typeof(DataGridViewCellValidatingEventArgs),
+                BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { 2, 0, text }, null);
+        }
+
         private static void SelectNames(UserControlOdbcDataGridView grid, params string[] names)
         {
             grid.GridView.ClearSelection();
@@ -129,26 +137,17 @@ namespace utilUIDotNet.Tests
         public void OdbcGridRefusesAValueOfTheWrongTypeWithAWarning()
         {
             using (OdbcConnection connection = OpenTable("utilui_types"))
-            using (UserControlOdbcDataGridView grid = new UserControlOdbcDataGridView())
+            using (UserControlOdbcDataGridView grid = Grid(connection, "utilui_types"))
             using (FormBase form = Host(grid, new List<DotNetCallbackArgs>()))
             {
-                grid.DataAdapter.SelectCommand = new OdbcCommand("select id, name, amount from utilui_types order by id", connection);
-                grid.Fill();
-                grid.AddAllColumns();
-                // Mono's grid does not raise CellValidating for typed text: it is raised here as the grid
-                // raises it when a cell's edit ends.
                 DataGridView view = grid.GridView;
-                Func<string, DataGridViewCellValidatingEventArgs> typed = text => (DataGridViewCellValidatingEventArgs)Activator.CreateInstance(
-                    typeof(DataGridViewCellValidatingEventArgs), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
-                    null, new object[] { 2, 0, text }, null);
-
                 var answer = Ui.AnswerMessageBox(DialogResult.OK);
-                var refused = typed("not a number");
+                var refused = Typed("not a number");
                 Ui.Raise(view, "OnCellValidating", refused);
                 Assert.True(answer.Shown);
                 Assert.True(refused.Cancel);
 
-                var accepted = typed("42");
+                var accepted = Typed("42");
                 Ui.Raise(view, "OnCellValidating", accepted);
                 Assert.False(accepted.Cancel);
                 Assert.Equal(42, view[2, 0].Value);
@@ -186,9 +185,7 @@ namespace utilUIDotNet.Tests
                 grid.Cell(1, 1).Value = "edited";
                 SelectNames(grid, "third");
                 Find<Button>(grid, "buttonDelete").PerformClick();
-                var typed = (DataGridViewCellValidatingEventArgs)Activator.CreateInstance(typeof(DataGridViewCellValidatingEventArgs),
-                    BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { 2, 0, "42" }, null);
-                Ui.Raise(grid.GridView, "OnCellValidating", typed);
+                Ui.Raise(grid.GridView, "OnCellValidating", Typed("42"));
                 Find<Button>(grid, "buttonUpdate").PerformClick();
                 Assert.Equal(new[] { "first", "edited" }, Names(connection, "utilui_pending"));
                 using (var amount = new OdbcCommand("select amount from utilui_pending where name = 'first'", connection))

@@ -290,8 +290,6 @@ namespace utilUIDotNet.Controls
 
         private void bwLoadImages_DoWork(object sender, DoWorkEventArgs e)
         {
-            if (myWorker_.CancellationPending) { e.Cancel = true; return; }
-
             string[] fileList = (string[])e.Argument;
 
             Image im;
@@ -303,6 +301,7 @@ namespace utilUIDotNet.Controls
                 im = GetThumbNail(fileName);
                 SetThumbnail(index++, im);
             }
+            // A cancelled run was for a replaced list: RunWorkerCompleted then starts the new one.
             e.Cancel = myWorker_.CancellationPending;
         }
 
