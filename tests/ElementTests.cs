@@ -250,15 +250,31 @@ namespace utilUIDotNet.Tests
                 });
                 host.Idle();
                 host.Click(groups[0]);
+                // Each visible item's row is shown where the item is, and a tree no wider than its view is not scrolled sideways.
+                void RowsStandAtTheirItems()
+                {
+                    Assert.Equal(0, host.Tree.HorizontalScroll.Value);
+                    foreach (var item in host.Tree.AllItemList.Cast<UserControlElementItemData>().Where(item => item.Visible))
+                    {
+                        Assert.True(item.Control.Visible);
+                        Assert.Equal(item.Location, ((Control)item.Control).Location);
+                    }
+                }
                 Cursor.Position = host.Tree.PointToScreen(new Point(50, 50));
-                Ui.TurnWheel(host.Form, 10);
+                Ui.TurnWheel(host.Form, 30);
                 host.Idle();
-                Assert.True(groups[0].Location.Y < 0);
+                Assert.True(groups[59].Items[3].Visible);
+                RowsStandAtTheirItems();
 
                 host.Apply(() => groups.ForEach(group => group.Expanded = false));
                 host.Idle();
                 Assert.True(groups[59].Visible);
                 Assert.InRange(groups[59].Location.Y, 0, host.Tree.ClientSize.Height - groups[59].Size.Height);
+                RowsStandAtTheirItems();
+                Ui.TurnWheel(host.Form, -1);
+                host.Idle();
+                Assert.False(groups[59].Visible);
+                RowsStandAtTheirItems();
             }
         }
 

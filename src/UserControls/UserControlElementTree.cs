@@ -506,7 +506,7 @@ namespace utilUIDotNet.UserControls
 
                 if ((!HorizontalScrollBarEnabled) || (!AutoScroll))
                 {
-                    maxWidth = ClientSize.Width;
+                    maxWidth = ViewSize.Width;
                 }
             }
 
@@ -541,7 +541,7 @@ namespace utilUIDotNet.UserControls
 
                 // Content that shrank below the offset (items collapsed or removed while scrolled
                 // down) brings the offset back inside it.
-                int maxScrollValue = Math.Max(0, AutoScrollMinSize.Height - ClientSize.Height);
+                int maxScrollValue = Math.Max(0, AutoScrollMinSize.Height - ViewSize.Height);
                 if (VerticalScroll.Value > maxScrollValue)
                 {
                     VerticalScroll.Value = maxScrollValue;
@@ -558,17 +558,17 @@ namespace utilUIDotNet.UserControls
                 
                 if (!HorizontalScrollBarEnabled)
                 {
-                    if (maxWidth > ClientRectangle.Width)
+                    if (maxWidth > ViewSize.Width)
                     {
-                        maxWidth = ClientRectangle.Width;
+                        maxWidth = ViewSize.Width;
                     }
                 }
 
             }
 
-            if (maxWidth < ClientSize.Width)
+            if (maxWidth < ViewSize.Width)
             {
-                maxWidth = ClientSize.Width;
+                maxWidth = ViewSize.Width;
             }
 
             displayRectangle = new Rectangle(ClientRectangle.Left + scrollPositionNew.X,
@@ -579,6 +579,26 @@ namespace utilUIDotNet.UserControls
 
             CalcItemPosition(ref pos, 0, Items);
         }
+
+        /// <summary>
+        /// The client area that the scroll bars leave free. Windows takes its scroll bars out of the
+        /// client area; Mono lays them over it, so rows as wide as the client would need a
+        /// horizontal bar of their own.
+        /// </summary>
+        private Size ViewSize
+        {
+            get
+            {
+                Size view = ClientSize;
+                if (mono)
+                {
+                    view.Width -= VerticalScroll.Visible ? SystemInformation.VerticalScrollBarWidth : 0;
+                    view.Height -= HorizontalScroll.Visible ? SystemInformation.HorizontalScrollBarHeight : 0;
+                }
+                return view;
+            }
+        }
+
         /// <summary>
         /// Notify message form element control
         /// </summary>
@@ -773,6 +793,35 @@ namespace utilUIDotNet.UserControls
         }
         // ####### end workaround
 
+        /// <summary>
+        /// Mono lays its scroll bars over the client area. When it adjusts them and when the tree
+        /// takes the focus, it scrolls the active control into view without asking ScrollToControl:
+        /// even a freed row, hidden where its item was. There, as on Windows, the offset stays where
+        /// the scroll bars allow it.
+        /// </summary>
+        private static readonly bool mono = Type.GetType("Mono.Runtime") != null;
+
+        private void KeepScrollOffset(Point offset)
+        {
+            if (mono && !useScrollToControl)
+            {
+                HorizontalScroll.Value = HorizontalScroll.Visible ? Math.Min(offset.X, HorizontalScroll.Maximum - HorizontalScroll.LargeChange + 1) : 0;
+                VerticalScroll.Value = VerticalScroll.Visible ? Math.Min(offset.Y, VerticalScroll.Maximum - VerticalScroll.LargeChange + 1) : 0;
+                // Rows laid out for another offset, or a range that shrank under it, are laid out again.
+                if (scrollPositionNew != new Point(-HorizontalScroll.Value, -VerticalScroll.Value))
+                {
+                    Update();
+                }
+            }
+        }
+
+        protected override void AdjustFormScrollbars(bool displayScrollbars)
+        {
+            Point offset = new Point(HorizontalScroll.Value, VerticalScroll.Value);
+            base.AdjustFormScrollbars(displayScrollbars);
+            KeepScrollOffset(offset);
+        }
+
         #region remove horizontal scroll bar
 
         protected override void WndProc(ref Message m)
@@ -780,6 +829,7 @@ namespace utilUIDotNet.UserControls
             const int WM_NCCALCSIZE = 0x0083;
             const int GWL_STYLE = -16;
             const int WS_HSCROLL = 0x00100000;
+            const int WM_SETFOCUS = 0x0007;
 
             // if not HorizontalScrollBarEnabled force scroll bar to be invisible
             if (!HorizontalScrollBarEnabled)
@@ -796,7 +846,12 @@ namespace utilUIDotNet.UserControls
                 }
             }
 
+            Point offset = new Point(HorizontalScroll.Value, VerticalScroll.Value);
             base.WndProc(ref m);
+            if (m.Msg == WM_SETFOCUS)
+            {
+                KeepScrollOffset(offset);
+            }
         }
 
         #endregion
