@@ -4,7 +4,9 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
+using CutilDotNet.Shell;
 using utilUIDotNet.Controls;
 using utilUIDotNet.Controls.Basic;
 using utilUIDotNet.UserControls.Basic;
@@ -70,6 +72,14 @@ namespace utilUIDotNet.Tests
             Assert.Equal(Path.Combine(root, "beta", "inner"), view.SelectedPath());
             Assert.Null(view.SelectPath(Path.Combine(root, "missing"), true));
             Assert.Null(view.SelectPath("", true));
+
+            // The shell's collapse notice for a folder while nothing is selected.
+            TreeNode beta = inner.Parent;
+            view.SelectedNode = null;
+            typeof(ControlFolderView).GetMethod("shellBrowser_ShellItemUpdate", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(view,
+                new object[] { null, new ShellItemUpdateEventArgs(null, (ShellItem)beta.Tag, ShellItemUpdateType.Collapse) });
+            Assert.False(beta.IsExpanded);
+            Assert.Null(view.SelectedNode);
         }
 
         [Fact]
@@ -168,6 +178,18 @@ namespace utilUIDotNet.Tests
                 Assert.Equal(2, strip.Items.Count);
                 Assert.Equal("Hinzufügen...", strip.Items[0].ToolTipText);
                 Assert.Equal("Klicken Sie hier, um die Ansicht zu reduzieren.", strip.TooltipText);
+
+                // Remove follows the selected root through resizes, folded or not.
+                ControlFolderView tree = wrapper.Controls.OfType<ControlFolderView>().Single();
+                ToolStripItem remove = strip.Items[1];
+                tree.SelectedNode = tree.AddRootNode(root);
+                wrapper.Height += 20;
+                Assert.True(remove.Enabled);
+                wrapper.Height = strip.Height;
+                Assert.False(remove.Enabled);
+                wrapper.Width += 20;
+                wrapper.Height = 200;
+                Assert.True(remove.Enabled);
 
                 Size toggled = Size.Empty;
                 wrapper.OnSizeChangedOnClick += (sender, e) => toggled = e.ChangedSize;

@@ -139,11 +139,15 @@ namespace utilUIDotNet.Tests
 
                 Navigate(browser, "about:blank");
                 Assert.False(TimerRunning(browser));
+
+                Navigate(browser, "http://127.0.0.1:1/page");
+                browser.Dispose();
+                Assert.False(TimerRunning(browser));
             }
         }
 
         [Fact]
-        public void BrowserHandsFileLinksToTheDesktopOpener()
+        public void BrowserBlocksFileNavigationsWithoutStartingTheFile()
         {
             string bin = Path.Combine(Path.GetTempPath(), "opener" + Guid.NewGuid().ToString("N"));
             string opened = Path.Combine(bin, "opened.txt");
@@ -158,8 +162,8 @@ namespace utilUIDotNet.Tests
                 {
                     Assert.True(Navigate(browser, "file:///tmp/manual.pdf").Cancel);
                     Assert.False(TimerRunning(browser));
-                    Assert.True(SpinWait.SpinUntil(() => File.Exists(opened) && File.ReadAllText(opened).Length > 0, 5000));
-                    Assert.Equal("file:///tmp/manual.pdf", File.ReadAllText(opened).Trim());
+                    Thread.Sleep(1000);
+                    Assert.False(File.Exists(opened));
                 }
             }
             finally

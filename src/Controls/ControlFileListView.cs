@@ -191,6 +191,7 @@ namespace utilUIDotNet.Controls
             {
                 graph.DrawRectangle(pen, bounds);
             }
+            graph.Dispose();
         }
 
 
@@ -388,7 +389,7 @@ namespace utilUIDotNet.Controls
                         {
                             // Skips files whose name starts with a tilde. A file matching several
                             // patterns is listed once per pattern.
-                            if (!(file.Contains(Path.DirectorySeparatorChar + "~"))) fileList.Add(file);
+                            if (!Path.GetFileName(file).StartsWith("~")) fileList.Add(file);
                         }
                     }
                 }

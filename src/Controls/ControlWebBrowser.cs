@@ -124,7 +124,9 @@ namespace utilUIDotNet.Controls
             Uri tmpUri = ControlWebClient.MakeUri(this.defaultPage, UriKind.RelativeOrAbsolute);
             if (tmpUri is not null)
             {
-                this.Url = tmpUri;
+                // Without a connection a web page would be cancelled again in OnNavigating.
+                if (tmpUri.Scheme == Uri.UriSchemeFile || CheckConnection)
+                    this.Url = tmpUri;
                 return;
             }
 
@@ -169,7 +171,10 @@ namespace utilUIDotNet.Controls
                 if (!string.IsNullOrEmpty(tmpEl.TagName)
                     && (tmpEl.TagName.Equals("AREA", StringComparison.CurrentCultureIgnoreCase) || tmpEl.TagName.Equals("A", StringComparison.CurrentCultureIgnoreCase))
                    )
+                {
+                    tmpEl.MouseUp -= new HtmlElementEventHandler(Tag_MouseUp);
                     tmpEl.MouseUp += new HtmlElementEventHandler(Tag_MouseUp);
+                }
             }
         }
 
@@ -191,7 +196,8 @@ namespace utilUIDotNet.Controls
             if (string.IsNullOrEmpty(outerHtmlMatch))
                 return;
             Uri tmpUri = ControlWebClient.MakeUri(outerHtmlMatch, UriKind.Absolute);
-            if (tmpUri is not null)
+            // Only web links go to the browser of the system; a page's file links are not started.
+            if (tmpUri is not null && tmpUri.Scheme != Uri.UriSchemeFile)
                 CutilDotNet.Helper.FileHelper.StartProcess(tmpUri.ToString());
         }
 
@@ -211,8 +217,8 @@ namespace utilUIDotNet.Controls
             {
                 if (e.Url.Scheme == Uri.UriSchemeFile)
                 {
+                    // A page that navigates to a local file is blocked: the file is not started.
                     e.Cancel = true;
-                    CutilDotNet.Helper.FileHelper.StartProcess(e.Url.ToString());
                 }
                 else if (!this.navigationTimeOut.Enabled && this.useTimeOut)
                 {
@@ -235,6 +241,8 @@ namespace utilUIDotNet.Controls
             {
                 components.Dispose();
             }
+            if (disposing)
+                this.navigationTimeOut.Dispose();
 
             base.Dispose(disposing);
         }

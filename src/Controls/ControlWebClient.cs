@@ -117,6 +117,13 @@ namespace utilUIDotNet.Controls
             base.OnDownloadFileCompleted(e);
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                this.timerDownloadFile.Dispose();
+            base.Dispose(disposing);
+        }
+
         public void CheckStatus(object stateInfo)
         {
             this.timerDownloadFile.Change(-1, -1);

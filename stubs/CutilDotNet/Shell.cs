@@ -270,8 +270,8 @@ namespace CutilDotNet.Shell
         }
 
         /// <summary>
-        /// Zero when the path does not exist; otherwise a block the caller may free with
-        /// Marshal.FreeCoTaskMem. The display name is the file name, the icon a blank placeholder.
+        /// Zero when the path does not exist; otherwise a non-zero success flag. The display name is
+        /// the file name, the icon a blank placeholder.
         /// </summary>
         public static IntPtr SHGetFileInfo(string path, uint attributes, ref SHFILEINFO info, uint size, SHGFI flags)
         {
@@ -287,7 +287,7 @@ namespace CutilDotNet.Shell
                         fileIcon = Icon.FromHandle(blank.GetHicon());
                 info.hIcon = fileIcon.Handle;
             }
-            return Marshal.AllocCoTaskMem(1);
+            return new IntPtr(1);
         }
     }
 

@@ -145,7 +145,7 @@ public class ControlFolderView : System.Windows.Forms.TreeView
           e.NewItem.Clear(false, true);
           // Selection moves to the parent before the children are cleared, so it never refers to a
           // removed node.
-          if (tn.Equals(this.SelectedNode) || this.IsParentNode(tn, this.SelectedNode))
+          if (tn.Equals(this.SelectedNode) || (this.SelectedNode != null && this.IsParentNode(tn, this.SelectedNode)))
           {
             this.SelectedNode = tn.Parent;
           } // End if
@@ -687,6 +687,10 @@ public class ControlFolderView : System.Windows.Forms.TreeView
       // BAUM UNTER WURZEL ERWEITERN
       for (int i = 1; i < pathElements.Length; i++) // Suche im Baum!
       {
+        if (pathElements[i].Length == 0) // doubled backslash
+        {
+          continue;
+        } // End if
         if (pathElements[i][pathElements[i].Length -1] == ':')
         {
           pathElements[i] += @"\";
@@ -746,7 +750,7 @@ public class ControlFolderView : System.Windows.Forms.TreeView
     // that SelectPath and PathExists look up.
     if (clean.StartsWith(string.Format(@"{0}\", this.shellBrowser_.MyComputerName), false, System.Globalization.CultureInfo.InstalledUICulture) && clean.Length > 12)
     {
-      clean = clean.Substring(path.IndexOf('\\') + 1);
+      clean = clean.Substring(clean.IndexOf('\\') + 1);
     } // End if
     // Together with the next check, one trailing backslash is removed in every case. "D:\Data\"
     // becomes "D:\Data", and "C:\" becomes "C:". SelectPath and PathExists add the drive backslash
@@ -809,10 +813,9 @@ public class ControlFolderView : System.Windows.Forms.TreeView
         realpath += @"\";
     ShellAPI.SHFILEINFO fi = new ShellAPI.SHFILEINFO();
     // Existence is tested by asking the shell for a display name; a non-zero return means the path
-    // resolved.
+    // resolved. The return is a success flag, not memory to free.
     IntPtr ptr = ShellAPI.SHGetFileInfo(realpath, 0, ref fi, ShellAPI.cbFileInfo, ShellAPI.SHGFI.SHGFI_DISPLAYNAME);
     ret = ptr != IntPtr.Zero;
-    Marshal.FreeCoTaskMem(ptr); // 03.06.05 (Plug-In-Informationen sammeln des nichtexistenten ... hatte zur Folge, dass Obiges nicht aufräumte.)
     } // End using
     return ret;
   } // End PathExists

@@ -121,7 +121,7 @@ namespace utilUIDotNet.UserControls.Basic
         private void controlFolderView_OnAddPathNode(object sender, AddPathNodeEventArgs e)
         {
             // A root now exists, so removing becomes possible.
-            this.menuItemRemove.Enabled = true;
+            this.menuItemRemove.Enabled = this.allowDelete = true;
 
             if (this.OnAddPathNode != null)
             {
@@ -131,7 +131,7 @@ namespace utilUIDotNet.UserControls.Basic
 
         private void controlFolderView_OnRemovePathNode(object sender, RemovePathNodeEventArgs e)
         {
-            this.menuItemRemove.Enabled = false;
+            this.menuItemRemove.Enabled = this.allowDelete = false;
 
             if (this.OnRemovePathNode != null)
             {
@@ -274,7 +274,7 @@ namespace utilUIDotNet.UserControls.Basic
         private void controlFolderView_OnRemoveAblePathNode(object sender, RemoveAblePathNodeEventArgs e)
         {
             // The inner view decides whether the current node may be removed.
-            this.menuItemRemove.Enabled = e.Removeable;
+            this.menuItemRemove.Enabled = this.allowDelete = e.Removeable;
         }
 
         #endregion override methods
@@ -358,11 +358,10 @@ namespace utilUIDotNet.UserControls.Basic
         {
             if (menuItemRemove != null)
             {
-                // Collapsed: save the remove state and disable the button. Expanding restores it,
-                // so an add or remove that happens while folded is overwritten on the next expand.
+                // Collapsed: disable the button. Expanding restores the remove state that adding,
+                // removing and the inner view's removability keep in allowDelete.
                 if (this.ClientRectangle.Height == this.MinimumSize.Height)
                 {
-                    this.allowDelete = this.menuItemRemove.Enabled;
                     this.menuItemRemove.Enabled = false;
 
                     if (this.controlPictureBox != null) { this.controlPictureBox.ResourceImage = "navi_up_"; }
