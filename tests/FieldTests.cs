@@ -157,6 +157,17 @@ namespace utilUIDotNet.Tests
                 combo.Bind(field, items);
                 combo.Disable();
                 Assert.False(combo.Enabled);
+
+                // Back to a free choice: the style's new edit box is hidden while the box paints its text.
+                using (Form form = new Form())
+                {
+                    form.Controls.Add(combo);
+                    form.Show();
+                    combo.Bind(field, new List<FieldBase> { new FieldString("a") });
+                    Control edit = (Control)typeof(ComboBox).GetField("textbox_ctrl", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(combo);
+                    Assert.False(edit.Visible);
+                    form.Close();
+                }
             }
         }
 

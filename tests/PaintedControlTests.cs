@@ -148,15 +148,34 @@ namespace utilUIDotNet.Tests
                 Assert.Equal(Color.FromArgb(217, 217, 217), Paint(button).GetPixel(2, 2));
                 button.State = ControlFlatButton.States.Normal;
                 Assert.Equal(normal, Paint(button).GetPixel(2, 2));
+
+                // An image first painted in AutoSize style shows in Standard style, and goes with null.
+                using (Bitmap red = new Bitmap(16, 16))
+                {
+                    using (Graphics g = Graphics.FromImage(red))
+                        g.Clear(Color.Red);
+                    button.Style = ControlFlatButton.Styles.AutoSize;
+                    button.Image = red;
+                    Paint(button).Dispose();
+                    button.Style = ControlFlatButton.Styles.Standard;
+                    Point middle = new Point(button.Width / 2, button.Height / 2);
+                    Assert.Equal(Color.Red.ToArgb(), Paint(button).GetPixel(middle.X, middle.Y).ToArgb());
+                    button.Image = null;
+                    Assert.NotEqual(Color.Red.ToArgb(), Paint(button).GetPixel(middle.X, middle.Y).ToArgb());
+                }
             }
         }
 
         [Fact]
         public void LabelStyleAndColouredPanelBorder()
         {
-            using (ControlLabel label = new ControlLabel { Size = new Size(40, 20), Style = ControlLabelStyle.HorizontalLine, ForeColor = Color.Red, BackColor = Color.White })
+            using (ControlLabel label = new ControlLabel { Size = new Size(40, 20), Style = ControlLabelStyle.HorizontalLine, ForeColor = Color.Red, BackColor = Color.White, Text = "WWW" })
             using (Bitmap painted = Paint(label))
+            {
                 Assert.Equal(Color.Red.ToArgb(), painted.GetPixel(20, 10).ToArgb());
+                for (int y = 0; y < 9; y++)
+                    Assert.Equal(Color.White.ToArgb(), painted.GetPixel(8, y).ToArgb());
+            }
 
             using (ControlPanel panel = new ControlPanel { Size = new Size(40, 20), BackColor = Color.White, BorderColor = Color.Blue })
             {
@@ -356,6 +375,10 @@ namespace utilUIDotNet.Tests
 
                 click(nodes[1], Keys.None);
                 Assert.Single(tree.SelectedNodes);
+                System.Collections.ArrayList selection = tree.SelectedNodes;
+                selection.Add(nodes[3]);
+                tree.SelectedNodes = selection;
+                Assert.Equal(new object[] { nodes[1], nodes[3] }, tree.SelectedNodes.Cast<object>());
                 Paint(tree).Dispose();
                 form.Close();
             }

@@ -44,7 +44,7 @@ namespace utilUIDotNet.Controls
             {
                 // The replaced image is disposed, so the button owns every image given to it. Do
                 // not pass an image still used elsewhere.
-                if (base.Image != null) { base.Image.Dispose(); }
+                if (base.Image != null && base.Image != value) { base.Image.Dispose(); }
                 base.Image = value;
             }
         }

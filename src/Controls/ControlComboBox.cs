@@ -39,6 +39,7 @@ namespace utilUIDotNet.Controls
         /// Native edit child found at construction. It stays zero when the combo has no edit box.
         /// </summary>
         private IntPtr editTextBoxControl;
+        private IntPtr editTextBoxFont;
         private bool isEditTextBoxVisible;
 
         #region Public Properties...
@@ -170,6 +171,7 @@ namespace utilUIDotNet.Controls
             }
             if (disposing && (this.components != null)) { this.components.Dispose(); }
             base.Dispose(disposing);
+            if (editTextBoxFont != IntPtr.Zero) { API.DeleteObject(editTextBoxFont); editTextBoxFont = IntPtr.Zero; }
         }
 
         /// <summary>
@@ -336,6 +338,9 @@ namespace utilUIDotNet.Controls
             // http://bytes.com/topic/c-sharp/answers/478087-how-get-set-font-size-textbox-within-combobox-winform
             IntPtr hFont = this.Font.ToHfont();
             API.SendMessage(this.editTextBoxControl, 0x30, hFont.ToInt32(), 1);
+            // The edit box now uses the new font, so the one it had before is deleted.
+            if (this.editTextBoxFont != IntPtr.Zero && this.editTextBoxFont != hFont) { API.DeleteObject(this.editTextBoxFont); }
+            this.editTextBoxFont = hFont;
             // After the font change the edit box stays hidden until focus. OnPaint draws the text
             // while it is hidden.
             this.DropDownTextBoxVisible(false);
@@ -515,6 +520,11 @@ namespace utilUIDotNet.Controls
 
         private void ControlComboBox_DropDownStyleChanged(object sender, System.EventArgs e)
         {
+            // The style change makes a new edit box.
+            API.ComboBoxInfo info = new API.ComboBoxInfo();
+            info.cbSize = System.Runtime.InteropServices.Marshal.SizeOf(info);
+            API.GetComboBoxInfo(this.Handle, ref info);
+            this.editTextBoxControl = info.hwndEdit;
             if (this.DropDownStyle == ComboBoxStyle.DropDown && this.DrawMode != DrawMode.Normal)
             {
                 this.DropDownTextBoxSetFont();
@@ -569,6 +579,7 @@ namespace utilUIDotNet.Controls
             {
                 this.DropDownTextBoxVisible(true);
             }
+            base.OnClientSizeChanged(e);
         }
     }
 }

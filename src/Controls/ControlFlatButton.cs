@@ -127,6 +127,7 @@ namespace utilUIDotNet.Controls
             set
             {
                 style_ = value;
+                firstImagePaint_ = true; // the image copy is made at the next paint
                 if (style_ == Styles.AutoSize) CalcAutoSize();
             }
         }
@@ -307,6 +308,7 @@ namespace utilUIDotNet.Controls
         {
             image_ = image;
             firstImagePaint_ = true;
+            if (image == null && transparentBitmap_ != null) { transparentBitmap_.Dispose(); transparentBitmap_ = null; }
             if (style_ == Styles.AutoSize) CalcAutoSize();
             Invalidate();
         }

@@ -109,7 +109,7 @@ namespace utilUIDotNet.Controls
                 }
             }
 
-            if (this.style == ControlLabelStyle.VerticalLine)
+            else if (this.style == ControlLabelStyle.VerticalLine)
             {
                 using (Pen p = new Pen(this.ForeColor))
                 {

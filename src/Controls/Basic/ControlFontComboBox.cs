@@ -311,7 +311,7 @@ public class ControlFontComboBox : ComboBox
     {
       foreach (object o in this.Items)
       {
-        if (string.Equals(this.SelectedFontName, o.ToString(), StringComparison.OrdinalIgnoreCase))
+        if (string.Equals(this.Text, o.ToString(), StringComparison.OrdinalIgnoreCase))
         {
           this.SelectedItem = o;
           this.SelectedIndex = this.Items.IndexOf(o);

@@ -186,7 +186,7 @@ namespace utilUIDotNet.Controls.Basic
             if (sender is System.Windows.Forms.TabPage)
             {
                 System.Windows.Forms.TabPage lTabPage = (System.Windows.Forms.TabPage)sender;
-                lTabPage.Text = lTabPage.Text;
+                lTabPage.ToolTipText = lTabPage.Text;
             }
         }
 

@@ -36,7 +36,7 @@ namespace utilUIDotNet.Controls.Basic
             {
                 this.tooltipText = value;
                 // A null value fails here.
-                if (this.tooltipText.Length > 0)
+                if (this.tooltipText.Length > 0 && this.tooltip == null)
                 {
                     this.tooltip = new ToolTip();
                 }

@@ -385,9 +385,9 @@ namespace utilUIDotNet.Controls.Basic
         {
             get { return selected; }
             set { 
-                // Values below zero or above Items.Count are stored as -1, meaning nothing is
+                // Values below zero or from Items.Count on are stored as -1, meaning nothing is
                 // selected. SelectedItem then returns an empty string.
-                if (value > items.Count || value < 0)
+                if (value >= items.Count || value < 0)
                     selected = -1;
                 else
                 {

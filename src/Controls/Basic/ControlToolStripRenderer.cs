@@ -46,7 +46,7 @@ namespace utilUIDotNet.Controls.Basic
         {
             SetHighlightColors(style.Get(VisualStyle.StyleKey.Highlight_GradientDark), style.Get(VisualStyle.StyleKey.Highlight_GradientLight));
             SetToolStripColors(style.Get(VisualStyle.StyleKey.ToolBar_GradientDark), style.Get(VisualStyle.StyleKey.ToolBar_GradientLight));
-            SetDockingBarColors(style.Get(VisualStyle.StyleKey.Bar_GradientDark), style.Get(VisualStyle.StyleKey.Bar_GradientDark));
+            SetDockingBarColors(style.Get(VisualStyle.StyleKey.Bar_GradientDark), style.Get(VisualStyle.StyleKey.Bar_GradientLight));
         }
         public void SetHighlightColors(Color dark, Color light)
         {

@@ -259,7 +259,7 @@ namespace utilUIDotNet.Controls.Basic
                     using (SolidBrush sb = new SolidBrush(utilUI.Colors.DefaultTextColor))
                     {
                         // Draw Text
-                        e.Graphics.DrawString(e.Node.Text, utilUI.Fonts.DefaultFont, Brushes.Black, rect, tv);
+                        e.Graphics.DrawString(e.Node.Text, utilUI.Fonts.DefaultFont, sb, rect, tv);
                     }
                 }
             }

@@ -89,10 +89,11 @@ namespace utilUIDotNet.Controls.Basic
             set
             {
                 // The old nodes are unpainted before the swap. Clear() empties the previous list
-                // object, so a caller still holding it sees it empty. The new list is used as is,
-                // and SelectionChanged is not raised.
+                // object, unless it is the new one, so a caller still holding it sees it empty. The
+                // new list is used as is, and SelectionChanged is not raised.
                 RemovePaintFromNodes();
-                this.m_coll.Clear();
+                if (!ReferenceEquals(this.m_coll, value))
+                    this.m_coll.Clear();
                 this.m_coll = value;
                 PaintSelectedNodes();
             }
