@@ -20,6 +20,8 @@ namespace utilUIDotNet.Tests
         {
             FieldSingle field = new FieldSingle(1.5f, 3);
             Assert.Equal(1.5f.ToString("F3"), field.DisplayValue);
+            Assert.True(new FieldSingle().IsNull);
+            Assert.False(new FieldSingle(0f).IsNull);
 
             field.DisplayValue = 2.25f.ToString();
             Assert.False(field.IsNull);

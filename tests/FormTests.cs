@@ -26,6 +26,7 @@ namespace utilUIDotNet.Tests
                 form.Size = new Size(321, 234);
                 form.DesktopLocation = new Point(40, 50);
                 Ui.Pump();
+                Assert.Equal(new Point(40, 50), form.ScreenLocation);
                 form.Close();
             }
             using (FormBase again = NewForm(name))
@@ -93,6 +94,13 @@ namespace utilUIDotNet.Tests
                 Ui.Pump();
                 Assert.False(form.Visible);
                 Assert.False(form.IsDisposed);
+
+                // The application's exit is not cancelled.
+                form.Show();
+                Ui.Pump();
+                var exit = new System.ComponentModel.CancelEventArgs();
+                Application.Exit(exit);
+                Assert.False(exit.Cancel);
             }
         }
 
@@ -140,6 +148,11 @@ namespace utilUIDotNet.Tests
 
                 form.UpdateWindowRect(300, 50, 100, 100);
                 Assert.False(form.Visible);
+                form.UpdateWindowRect(150, 50, 100, 100);
+                Assert.True(form.Visible);
+                form.UpdateWindowRect(300, 50, 100, 100);
+                form.UpdateWindowRect(50, 50, 100, 100);
+                Assert.True(form.Visible);
             }
         }
 

@@ -28,6 +28,7 @@ namespace utilUIDotNet.Forms
 		/// Rectangle.Empty means no clipping bound, in parent client coordinates like relLocation.
 		/// </summary>
 		Rectangle borderRect;
+		bool hiddenByBorderRect;
 		bool isTranslated;
         ConfigState formState;
         IntPtr parentHandle;
@@ -185,7 +186,11 @@ namespace utilUIDotNet.Forms
         /// </summary>
         public Point ScreenLocation
         {
-            get { return Screen.GetBounds(Location).Location; }
+            get
+            {
+                Point screen = Screen.GetBounds(Location).Location;
+                return new Point(Location.X - screen.X, Location.Y - screen.Y);
+            }
             set
             {
                 this.Location = new Point(value.X, value.Y);
@@ -293,6 +298,7 @@ namespace utilUIDotNet.Forms
                     this.Region = null;
                     Refresh();
                 }
+                this.ShowUnclipped();
 
                 path.Dispose();
 
@@ -336,17 +342,35 @@ namespace utilUIDotNet.Forms
             // any.
             path.CloseAllFigures();
             this.Region = new Region(path);
-            // A fully clipped window is hidden rather than given an empty region.
+            path.Dispose();
+            // A fully clipped window is hidden rather than given an empty region, and shown again
+            // once it is back inside.
             if (dependency.Width == 0 || dependency.Height == 0)
+            {
                 this.Visible = false;
-            else Update();
+                this.hiddenByBorderRect = true;
+            }
+            else
+            {
+                this.ShowUnclipped();
+                Update();
+            }
+        }
+
+        private void ShowUnclipped()
+        {
+            if (this.hiddenByBorderRect)
+            {
+                this.hiddenByBorderRect = false;
+                this.Visible = true;
+            }
         }
         
         private void FormBase_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
         {
-            // Cancelling the close keeps the form and its contents for the next Show. The settings
-            // are saved in both cases.
-            if (this.hideOnClose)
+            // Cancelling the close keeps the form and its contents for the next Show; the exit of
+            // the application or of Windows closes it. The settings are saved in both cases.
+            if (this.hideOnClose && e.CloseReason != CloseReason.ApplicationExitCall && e.CloseReason != CloseReason.WindowsShutDown)
             {
                 e.Cancel = true;
                 Hide();

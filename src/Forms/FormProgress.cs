@@ -93,8 +93,8 @@ namespace utilUIDotNet.Forms
 		/// </summary>
 		private void CheckPosition()
 		{
-			int wantLeft = (Screen.PrimaryScreen.WorkingArea.Width - this.Width) / 2;
-			int wantTop = (Screen.PrimaryScreen.WorkingArea.Height - this.Height) / 2;
+			int wantLeft = Screen.PrimaryScreen.WorkingArea.Left + (Screen.PrimaryScreen.WorkingArea.Width - this.Width) / 2;
+			int wantTop = Screen.PrimaryScreen.WorkingArea.Top + (Screen.PrimaryScreen.WorkingArea.Height - this.Height) / 2;
 			if (wantLeft != this.Left || wantTop != this.Top)
 			{
 				this.Left = wantLeft;

@@ -184,6 +184,7 @@ namespace utilUIDotNet.Forms
         /// </summary>
         private void SetBackgound(System.Drawing.Bitmap bitmap)
         {
+            if (this.bitmap != null) this.bitmap.Dispose();
             this.bitmap = GetScaledBitmap(bitmap);
             if (this.bitmap != null)
             {
@@ -359,6 +360,7 @@ namespace utilUIDotNet.Forms
             if (image != null)
             {
                 SetBackgound(image);
+                image.Dispose(); // each resource read is a new bitmap
                 Init(branchType);
             }
         }
@@ -428,6 +430,8 @@ namespace utilUIDotNet.Forms
 		{
 			if (disposing && (components != null))
 				components.Dispose();
+			if (disposing && bitmap != null)
+				bitmap.Dispose();
 			base.Dispose(disposing);
 		}
 

@@ -58,13 +58,13 @@ namespace utilUIDotNet.UserControls.Fields
 
         public FieldSingle(float value)
         {
-            this.value = value;
+            this.Value = value;
             this.scale = 2;
         }
 
         public FieldSingle(float value, int scale)
         {
-            this.value = value;
+            this.Value = value;
             this.scale = scale;
         }
 
