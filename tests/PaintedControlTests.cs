@@ -418,10 +418,17 @@ namespace utilUIDotNet.Tests
 
                 view.ImageListStyle = ImageListStyles.OnlyImage;
                 Paint(view).Dispose();
+                UserControlImageListViewItem first = view.Items[0];
+                view.RemoveListItem(0);
+                Assert.True(first.IsDisposed);
+                Assert.Equal(1, view.SelectedItem);
+                Assert.Same(selected, view.Items[1]);
                 view.RemoveListItem(2);
-                Assert.Equal(5, view.ItemCount);
+                Assert.Equal(4, view.ItemCount);
                 view.ClearListView();
                 Assert.Equal(0, view.ItemCount);
+                view.SelectedItem = 0;
+                view.SelectedItem = 0;
                 form.Close();
             }
         }
@@ -445,6 +452,44 @@ namespace utilUIDotNet.Tests
                 Assert.True(item.ClientRectangle.Contains(caption.Bounds));
 
                 Assert.Equal(-1, view.SelectedItem);
+
+                // A caption cleared and set again shows; a second resize lays the item out again.
+                item.Text = "";
+                item.Text = "Item 0";
+                Assert.True(caption.Visible);
+                item.Width += 10;
+                item.Width += 10;
+                Assert.Equal((item.Width - caption.Width) / 2, caption.Left);
+
+                // A narrower image keeps its size and is centred; one handle shared by two items
+                // is shown by both, also after one of them gets another image.
+                using (Bitmap image = new Bitmap(20, 20))
+                {
+                    using (Graphics g = Graphics.FromImage(image))
+                    {
+                        g.Clear(Color.Blue);
+                        g.FillRectangle(System.Drawing.Brushes.Red, 0, 0, 10, 20);
+                    }
+                    IntPtr shared = image.GetHbitmap();
+                    view.AddListItem(shared, Color.Empty, "");
+                    view.AddListItem(shared, Color.Empty, "");
+                    UserControlImageListViewItem one = view.Items[3], two = view.Items[4];
+                    Assert.Equal(new Size(20, 20), ((Image)view.ImageHashTable[shared]).Size);
+                    int left = (two.Width - 20) / 2, top = two.Margin.Top;
+                    using (Bitmap painted = Paint(two))
+                    {
+                        Assert.Equal(Color.Red.ToArgb(), painted.GetPixel(left + 2, top + 10).ToArgb());
+                        Assert.Equal(Color.Blue.ToArgb(), painted.GetPixel(left + 17, top + 10).ToArgb());
+                    }
+                    one.ImageHandler = view.Items[1].ImageHandler;
+                    // Red becomes transparent; the image stays where it was.
+                    two.Transparence = Color.Red;
+                    using (Bitmap painted = Paint(two))
+                    {
+                        Assert.NotEqual(Color.Red.ToArgb(), painted.GetPixel(left + 2, top + 10).ToArgb());
+                        Assert.Equal(Color.Blue.ToArgb(), painted.GetPixel(left + 17, top + 10).ToArgb());
+                    }
+                }
                 view.RemoveListItem(0);
                 view.ClearListView();
                 form.Close();

@@ -101,7 +101,7 @@ namespace utilUIDotNet.UserControls.Basic
         // The selection is reapplied even when the index is unchanged if that item has lost its
         // clicked state.
         if ((selectedItem != value) ||
-            (value > items.Count) ||
+            (value >= items.Count) ||
             !items[selectedItem].IsClicked)
         {
           if (value < items.Count)
@@ -347,8 +347,10 @@ namespace utilUIDotNet.UserControls.Basic
           SelectedItem = 0;
         }
 
+        int index = items.IndexOf(imageListViewItem);
         if ((imageHashTable[imageListViewItem.ImageHandler] != null) &&
-             (imageHashTable[imageListViewItem.ImageHandler] is Image) )
+             (imageHashTable[imageListViewItem.ImageHandler] is Image) &&
+             !items.Exists(item => item != imageListViewItem && item.ImageHandler == imageListViewItem.ImageHandler))
         {        
           ((Image) imageHashTable[imageListViewItem.ImageHandler]).Dispose();
           imageHashTable[imageListViewItem.ImageHandler] = null;
@@ -366,6 +368,12 @@ namespace utilUIDotNet.UserControls.Basic
           string type = imageListViewItem.GetType().FullName;
           throw new ApplicationException("Sender: " + GetType().FullName + " Couldnt remove item: " + type);
         }
+        // The selection stays on its item when one before it goes.
+        if (index < selectedItem)
+        {
+          selectedItem--;
+        }
+        imageListViewItem.Dispose();
       }
     }
 

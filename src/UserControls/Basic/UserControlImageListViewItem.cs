@@ -87,9 +87,10 @@ namespace utilUIDotNet.UserControls.Basic
         if (hImage != value)
         {          
           object cachedImage = null;
-          // The bitmap cached under the old handle is disposed and removed from the shared cache.
+          // The bitmap cached under the old handle is disposed and removed from the shared cache,
+          // unless another item still shows it.
           cachedImage = ParentView.ImageHashTable[hImage];
-          if (cachedImage != null)
+          if (cachedImage != null && !ParentView.Items.Exists(item => item != this && item.ImageHandler == hImage))
           {
             if (cachedImage is Image)
             {
@@ -122,12 +123,13 @@ namespace utilUIDotNet.UserControls.Basic
 
               if (scaledBitmapSize.Width > imageRect.Width)
               {
-                // The height shrinks by the whole-number ratio of the widths. Example: a scaled
-                // 100x75 image in a width of 32 gives ratio 3 and height 25.
-                imageRect.Height = scaledBitmapSize.Height / (scaledBitmapSize.Width / imageRect.Width);
+                // The height shrinks by the ratio of the widths. Example: a scaled 100x75 image
+                // in a width of 32 gets height 24.
+                imageRect.Height = scaledBitmapSize.Height * imageRect.Width / scaledBitmapSize.Width;
               }
               else
               {
+                imageRect.Width = scaledBitmapSize.Width;
                 imageRect.Height = scaledBitmapSize.Height;
               }
 
@@ -157,6 +159,11 @@ namespace utilUIDotNet.UserControls.Basic
           {
             imageRect = Rectangle.Empty;
             CutilDotNet.Util.InternalTrace.Error("invalid type");
+          }
+          else
+          {
+            // Cached by another item, already at the target size.
+            imageRect = new Rectangle(Point.Empty, ((Image)cachedImage).Size);
           }
 
           // Positioning runs here regardless of the resize flag.
@@ -190,10 +197,11 @@ namespace utilUIDotNet.UserControls.Basic
 
               if (image.Width > imageRect.Width)
               {
-                imageRect.Height = image.Height / (image.Width / imageRect.Width);
+                imageRect.Height = image.Height * imageRect.Width / image.Width;
               }
               else
               {
+                imageRect.Width = image.Width;
                 imageRect.Height = image.Height;
               }
 
@@ -209,10 +217,12 @@ namespace utilUIDotNet.UserControls.Basic
 
               using (Graphics g = Graphics.FromImage(((Image)ParentView.ImageHashTable[hImage])))
               {
+                g.Clear(Color.Transparent);
                 g.InterpolationMode = InterpolationMode.HighQualityBicubic;
                 g.DrawImage(image, imageRect);
               }
             }
+            SetItemPosition();
           }
         }
       }
@@ -237,6 +247,7 @@ namespace utilUIDotNet.UserControls.Basic
           if (labelItem != null)
           {
             labelItem.Visible = false;
+            labelItem.Text = "";
           }
         }
         else
@@ -398,8 +409,6 @@ namespace utilUIDotNet.UserControls.Basic
           labelItem.Left = Margin.Left / 2;
         }
       }
-
-      setPostition = false;
     }
 
     private void ItemClicked()

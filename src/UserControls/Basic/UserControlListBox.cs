@@ -41,9 +41,8 @@ public class UserControlListBox : UserControlBase
         Font = Fonts.DefaultFont;
 
         InitializeComponent();
-        // The ColumnHeader setter writes Columns[0]. This added column is that one, because
-        // columnHeader1 is never added to the list.
-        listView1.Columns.Add(new ColumnHeader());
+        // The ColumnHeader setter writes Columns[0]: the designer's columnHeader1, with its width.
+        listView1.Columns.Add(this.columnHeader1);
 
         ColumnHeader = "";
     }
