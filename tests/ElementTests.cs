@@ -318,6 +318,7 @@ namespace utilUIDotNet.Tests
             using (var host = new TreeHost())
             {
                 var items = host.Fill();
+                host.Apply(() => { items[4].TextCount = 2; items[4].GetTextItem(1).Text = "second"; });
                 var text = items[4].GetTextItem(0);
                 text.BeginEdit();
                 host.Idle();
@@ -362,6 +363,16 @@ namespace utilUIDotNet.Tests
                     host.Idle();
                     TextBox all = (TextBox)debug.Controls.Find("textBoxAllItemCount", true).Single();
                     Assert.Equal("6", all.Text);
+
+                    // Its own window, closed by the user, opens again.
+                    debug.Show();
+                    Form window = debug.FindForm();
+                    Ui.Pump();
+                    window.Close();
+                    Ui.Pump();
+                    debug.Show();
+                    Assert.True(window.Visible);
+                    window.Dispose();
                 }
             }
         }
@@ -437,7 +448,7 @@ namespace utilUIDotNet.Tests
                 Ui.Raise(target, "OnDragEnter", drag());
                 Assert.NotNull(host.Last<UserControlElementItem.DragEnterEventArgs>());
                 Ui.Raise(target, "OnDragOver", drag());
-                Assert.NotNull(host.Last<UserControlElementItem.DragOverEventArgs>());
+                Assert.True(host.Last<UserControlElementItem.DragOverEventArgs>().OverTime < TimeSpan.FromSeconds(5));
                 Assert.False(items[2].Expanded);
                 System.Threading.Thread.Sleep(utilUI.Times.AutoExpandTreeItem + 50);
                 Ui.Raise(target, "OnDragOver", drag());
@@ -531,6 +542,33 @@ namespace utilUIDotNet.Tests
                 table.ShowColumns = false;
                 Ui.RunUntil(() => false, 100);
                 Assert.True(columns[0].Items[0].Location.Y < top);
+
+                // Clearing the columns takes the columns themselves out of the table.
+                table.BeginUpdate();
+                table.Columns.Clear();
+                table.EndUpdate();
+                Ui.RunUntil(() => false, 100);
+                Assert.DoesNotContain(columns[0], table.AllItemList.Cast<UserControlElementItemData>());
+                Assert.Equal(3, table.AllItemList.Count);
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void TableWithoutAGridLaysOutItsRows()
+        {
+            using (var form = new Form { Size = new Size(300, 200) })
+            using (var table = new UserControlElementTable { Dock = DockStyle.Fill, ShowGrid = false })
+            {
+                form.Controls.Add(table);
+                table.BeginUpdate();
+                var rows = Cell("rows");
+                table.Rows.Add(rows);
+                rows.Items.Add(Cell("Row 1"));
+                table.EndUpdate();
+                form.Show();
+                Ui.RunUntil(() => false, 100);
+                Assert.True(rows.Items[0].Visible);
                 form.Close();
             }
         }

@@ -31,10 +31,11 @@ namespace utilUIDotNet.UserControls
         /// </summary>
         public void Show()
         {
-            // The window is created once and reused on later calls.
+            // The window is created once and reused on later calls: closing it only hides it.
             if (this.debugForm == null)
             {
                 this.debugForm = new Form();
+                this.debugForm.FormClosing += new FormClosingEventHandler(this.DebugForm_FormClosing);
             }
             this.Dock = DockStyle.Fill;
             this.debugForm.Controls.Add(this);
@@ -42,6 +43,15 @@ namespace utilUIDotNet.UserControls
             this.debugForm.TopMost = true;
             this.debugForm.ClientSize = this.Size;
             this.debugForm.Show();
+        }
+
+        private void DebugForm_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            if (e.CloseReason == CloseReason.UserClosing)
+            {
+                e.Cancel = true;
+                this.debugForm.Hide();
+            }
         }
 
         /// <summary>

@@ -602,7 +602,11 @@ namespace utilUIDotNet.UserControls
                     }
                     else
                     {
-                        DestroyEditingTextBox(false);
+                        // Only the edit box of this text item ends here, not another's being edited.
+                        if (controlTextBoxEdit != null && controlTextBoxEdit.Tag == item)
+                        {
+                            DestroyEditingTextBox(true);
+                        }
                         // Only refresh static text
                         if (dataItemChanged || item.Version != textItemVersionList[i])
                         {
@@ -2159,7 +2163,7 @@ namespace utilUIDotNet.UserControls
         private void UserControlElementItem_MouseHover(object sender, EventArgs e)
         {
             Point pt = PointToClient(MousePosition);
-            if (ItemData != null)
+            if (ItemData != null && ItemData.ParentElement != null)
             {
                 if (EventOnItem(pt))
                 {

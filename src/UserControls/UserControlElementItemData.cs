@@ -1533,9 +1533,9 @@ namespace utilUIDotNet.UserControls
 
                 default:
                     // select all the items
-                    if (this.ParentElement.MultiSelect && e.KeyCode == Keys.A && e.Shift)
+                    if (this.ParentElement.MultiSelect && e.KeyCode == Keys.A && e.Control)
                     {
-                        // Select-all is Shift+A, and only with MultiSelect.
+                        // Select-all is Ctrl+A, and only with MultiSelect.
                         this.ParentElement.SelectAllItems();
                         e.Handled = true;
                     }

@@ -80,7 +80,7 @@ namespace utilUIDotNet.UserControls
                     hashIndex.Remove(index);
                     ResetFirstLastItem(itemData);
 
-                    if (lastIndex == index - 1)
+                    if (lastIndex == index + 1)
                     {
                         lastIndex--;
                     }

@@ -167,7 +167,7 @@ namespace utilUIDotNet.UserControls
         }
         protected override void OnPaint(PaintEventArgs e)
         {
-            if (visibleLine)
+            if (visibleLine && splitterStyle != SplitterStyles.None)
             {
                 Pen pen = utilUI.Pens.PropertyItemLine;
 

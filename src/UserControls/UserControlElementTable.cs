@@ -724,6 +724,7 @@ namespace utilUIDotNet.UserControls {
                             }
                         }
                     }
+                    index++;
                 }
             }
             return width;
@@ -868,11 +869,13 @@ namespace utilUIDotNet.UserControls {
                         uceti1.Visible = false;
                     }
                     basePoint.X += currentSize.Width;
-                    // Relies on vSplitter holding one splitter per row collection, created by
-                    // CreateVSplitterList in CalcPosition.
-                    this.vSplitter[splitterPos].Movable = false;
-                    if (vSplitter[splitterPos].Visible) {
-                        vSplitter[splitterPos].Visible = showRows;
+                    // vSplitter holds one splitter per row collection, created by CreateVSplitterList
+                    // in CalcPosition, while the grid is shown; none before a grid was shown.
+                    if (splitterPos < vSplitter.Count) {
+                        this.vSplitter[splitterPos].Movable = false;
+                        if (vSplitter[splitterPos].Visible) {
+                            vSplitter[splitterPos].Visible = showRows;
+                        }
                     }
                     // Minimum and maximum are both the current edge, so the splitters after row
                     // headers cannot change the row width.
@@ -1035,6 +1038,7 @@ namespace utilUIDotNet.UserControls {
             if (heightChanged || scrollBarReCalc || notifyUpdateList.Count > 0 || vScrollPosition != vScrollPositionNew) {
                 if (vScrollPositionNew > 0) {
                     if (clientheight > (itemsHeight - vScrollPositionNew)) {
+                        vScrollPositionNew = itemsHeight - clientheight;
                         if (vScrollPositionNew < 0) {
                             vScrollPositionNew = 0;
                             vScrollBar.Value = 0;

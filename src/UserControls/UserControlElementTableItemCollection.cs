@@ -316,7 +316,13 @@ namespace utilUIDotNet.UserControls
             List<UserControlElementItemData> removingItems = new List<UserControlElementItemData>();
 
             foreach (UserControlElementTableItemData itemData in this)
+            {
+                // The direct items go too, as in RemoveRange.
+                HideTablePart(itemData);
+                removingItems.Add(itemData);
                 GetChildsCollection(itemData.Items, ref removingItems);
+                itemData.ParentCollection = null;
+            }
 
             // This notification carries no single item, only the collected list.
             this.NotifyUpdate(new UserControlElement.NotifyUpdateRemoveList(null, removingItems)); 

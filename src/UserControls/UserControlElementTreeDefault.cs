@@ -53,6 +53,7 @@ namespace utilUIDotNet.UserControls
                     if (rect.Contains(pt))
                     {
                         ituData = itemData as UserControlElementTreeItemData;
+                        pitData = null;
                         if (ituData != null && ituData.ParentCollection != null)
                             pitData = ituData.ParentCollection.ParentItem;
                         // A tree item counts only when it has no parent item or its parent is

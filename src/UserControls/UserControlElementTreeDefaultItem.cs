@@ -166,8 +166,8 @@ namespace utilUIDotNet.UserControls
                             }
 
                             parent.CreateDragDropPreviewImage(dragPreviewImage,parent.SelectedItems.Count, DragDropEffects.Move);
-                            // Taken before DoDragDrop, which blocks until the drop completes.
-                            // ItemDragOver reports the elapsed time measured from here.
+                            // Taken before DoDragDrop, which blocks until the drop completes;
+                            // ItemDragEnter takes it again as the drag comes over an item.
                             this.dragStartTime = DateTime.Now;
                             parent.DoDragDrop(args.Data, args.AllowedEffect);
                                                        
@@ -249,6 +249,8 @@ namespace utilUIDotNet.UserControls
             {
                 return;
             }
+            // ItemDragOver reports the time since the drag came over this item, wherever it started.
+            this.dragStartTime = DateTime.Now;
 
             if (this.ItemData.ParentElement != null)
             {

@@ -78,7 +78,7 @@ namespace utilUIDotNet.UserControls
                     UserControlElementItemData.ImageItem imageItem = this.GetImageItem(i);
                     if (imageItem != null)
                     {
-                        imageItem.Top = (this.Size.Height - imageItem.Size.Width) / 2;
+                        imageItem.Top = (this.Size.Height - imageItem.Size.Height) / 2;
                         if (imageItem.Alignment == System.Windows.Forms.HorizontalAlignment.Left)
                         {
                             imageItem.Left = posLeft;
