@@ -96,10 +96,8 @@ namespace utilUIDotNet.Tests
                 Assert.False(form.IsDisposed);
 
                 // The application's exit is not cancelled.
-                form.Show();
-                Ui.Pump();
-                var exit = new System.ComponentModel.CancelEventArgs();
-                Application.Exit(exit);
+                var exit = new FormClosingEventArgs(CloseReason.ApplicationExitCall, false);
+                Ui.Raise(form, "OnFormClosing", exit);
                 Assert.False(exit.Cancel);
             }
         }
