@@ -3,7 +3,6 @@ namespace utilUIDotNet.Controls.Basic
 using System;
 using System.Collections;
 using System.Windows.Forms;
-using System.Runtime.InteropServices;
 using System.ComponentModel;
 using CutilDotNet.OsSpecific;
 using CutilDotNet.Shell;
