@@ -36,7 +36,8 @@ namespace utilUIDotNet.Controls
         private SolidBrush fontBrush;
 
         /// <summary>
-        /// Native edit child found at construction. It stays zero when the combo has no edit box.
+        /// Native edit child, found at construction and again on each style change. It is zero when
+        /// the combo has no edit box.
         /// </summary>
         private IntPtr editTextBoxControl;
         private IntPtr editTextBoxFont;

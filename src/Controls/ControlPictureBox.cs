@@ -128,6 +128,8 @@ namespace utilUIDotNet.Controls
             {
                 components.Dispose();
             }
+            if (disposing)
+                this.tooltip?.Dispose();
 
             base.Dispose(disposing);
         }

@@ -124,7 +124,7 @@ namespace utilUIDotNet.Controls
             Uri tmpUri = ControlWebClient.MakeUri(this.defaultPage, UriKind.RelativeOrAbsolute);
             if (tmpUri is not null)
             {
-                // Without a connection a web page would be cancelled again in OnNavigating.
+                // Without a connection a web page would be cancelled again in OnNavigating; a file needs none.
                 if (tmpUri.Scheme == Uri.UriSchemeFile || CheckConnection)
                     this.Url = tmpUri;
                 return;
@@ -205,7 +205,7 @@ namespace utilUIDotNet.Controls
         {
             if (!string.IsNullOrEmpty(this.defaultPage) && e.Url is not null)
             {
-                if (e.Url.AbsoluteUri.StartsWith("res://ieframe.dll") || (!e.Url.AbsoluteUri.StartsWith("about:blank") && !CheckConnection))
+                if (e.Url.AbsoluteUri.StartsWith("res://ieframe.dll") || (!e.Url.AbsoluteUri.StartsWith("about:blank") && e.Url.Scheme != Uri.UriSchemeFile && !CheckConnection))
                 {
                     e.Cancel = true;
                     this.LoadDefaultPage();

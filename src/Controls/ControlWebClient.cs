@@ -11,6 +11,7 @@ namespace utilUIDotNet.Controls
     {
         private HttpStatusCode statusCode;
         private System.Threading.Timer timerDownloadFile;
+        private AutoResetEvent autoEvent;
         private bool downloadIsTimedOut;
         private const int timerDownloadFileTimeout = 10000;
         private bool downloadSuccessful;
@@ -29,7 +30,7 @@ namespace utilUIDotNet.Controls
         {
             this.Encoding = System.Text.Encoding.UTF8;
             this.downloadSuccessful = false;
-            AutoResetEvent autoEvent = new AutoResetEvent(false);
+            this.autoEvent = new AutoResetEvent(false);
             this.timerDownloadFile = new System.Threading.Timer(new TimerCallback(CheckStatus),
                     autoEvent, -1, -1);
             // Mono's WebClient reports progress only while the event has a subscriber; the timeout
@@ -120,7 +121,10 @@ namespace utilUIDotNet.Controls
         protected override void Dispose(bool disposing)
         {
             if (disposing)
+            {
                 this.timerDownloadFile.Dispose();
+                this.autoEvent.Dispose();
+            }
             base.Dispose(disposing);
         }
 

@@ -254,6 +254,7 @@ namespace utilUIDotNet.Controls.Basic
                 {
                     components.Dispose();
                 }
+                this.tooltip?.Dispose();
             }
             base.Dispose(disposing);
         }

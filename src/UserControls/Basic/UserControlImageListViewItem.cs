@@ -54,8 +54,8 @@ namespace utilUIDotNet.UserControls.Basic
     private int spacing;
 
     /// <summary>
-    /// When false, Resize and OnSizeChanged skip SetItemPosition. SetItemPosition always leaves it
-    /// false, and only the ImageHandler and Text setters set it back to true.
+    /// When false, Resize and OnSizeChanged skip SetItemPosition. The ImageHandler and Text setters
+    /// clear it only around their own call of SetItemPosition.
     /// </summary>
     private bool setPostition;
 
