@@ -347,7 +347,7 @@ namespace utilUIDotNet.Controls
         {
             Rectangle aRect = new Rectangle(new Point(0, 0), Size);
 
-            // draw backgrond
+            // draw background
             if (firstImagePaint_ && image_ != null)
             {
                 if (style_ != Styles.AutoSize) SetTransparentImage();
@@ -524,11 +524,9 @@ namespace utilUIDotNet.Controls
 
         }
 
-        static ControlToolStripRenderer ControltoolStripRenderer => ControlToolStrip.SharedRenderer;
-
         void DrawToolStripBackground(PaintEventArgs e)
         {
-            var colors = ControltoolStripRenderer.ToolStripColorTable;
+            var colors = ControlToolStrip.SharedRenderer.ToolStripColorTable;
 
             bool hover = state != States.Normal;
             bool clicked = state == States.Clicked;
@@ -575,7 +573,7 @@ namespace utilUIDotNet.Controls
                         // the end color.
                         using (pen = new Pen(endColor))
                         {
-                            using (LinearGradientBrush brush = ControltoolStripRenderer.HighlightBrush(bounds, beginColor, endColor))
+                            using (LinearGradientBrush brush = ControlToolStrip.SharedRenderer.HighlightBrush(bounds, beginColor, endColor))
                             {
                                 Draw.CutEdgedFilledRect(e.Graphics, pen, brush, bounds, 2.0f, false);
                             }

@@ -252,7 +252,7 @@ namespace utilUIDotNet.Forms
             // updated.
             UpdateBorderRect();
         }
-        #region "Thread Handlng and delegates
+        #region "Thread Handling and delegates
 
         void IdleHandler_Idle()
 		{

@@ -49,7 +49,7 @@ namespace utilUIDotNet.Forms
 			scaleFactor = DpiScale.ScaleFactor;
 			bitmap = null;
 
-			// Centers the window using its designer size. SetBackgound centers it again once the
+			// Centers the window using its designer size. SetBackground centers it again once the
 			// image has fixed the final size.
 			var P = Screen.PrimaryScreen.WorkingArea;
 			Location = new Point(P.Left + (P.Width - Width) / 2, P.Top + (P.Height - Height) / 2);
@@ -182,7 +182,7 @@ namespace utilUIDotNet.Forms
         /// <summary>
         /// Replaces the stored bitmap with a scaled copy. The caller's bitmap is left untouched.
         /// </summary>
-        private void SetBackgound(System.Drawing.Bitmap bitmap)
+        private void SetBackground(System.Drawing.Bitmap bitmap)
         {
             if (this.bitmap != null) this.bitmap.Dispose();
             this.bitmap = GetScaledBitmap(bitmap);
@@ -230,7 +230,7 @@ namespace utilUIDotNet.Forms
 
         /// <summary>
         /// Sizes and places the progress bar and label in unscaled pixels, converted through
-        /// DpiScale. Call it after SetBackgound, so the window size is already final.
+        /// DpiScale. Call it after SetBackground, so the window size is already final.
         /// </summary>
         private void Init(BrancheType branchType)
         {
@@ -354,12 +354,12 @@ namespace utilUIDotNet.Forms
                 branchType = BrancheType.AR;
                 image = Resources.ELITECAD_main_ar_en;
             }
-            // Must run before SetBackgound, because GetScaledBitmap reads scaleFactor. A DPI
+            // Must run before SetBackground, because GetScaledBitmap reads scaleFactor. A DPI
             // factor of 1.5 draws images at 0.75, on every call.
             scaleFactor = DpiScale.ScaleFactor / 2.0;
             if (image != null)
             {
-                SetBackgound(image);
+                SetBackground(image);
                 image.Dispose(); // each resource read is a new bitmap
                 Init(branchType);
             }

@@ -176,11 +176,11 @@ public class FormToolTip : Form
         List<ToolTipContext>? toolTipContext,
         bool active)
     {
-        var local = screenPosition;
-        var screen = Screen.GetBounds(local);
+        var location = screenPosition;
+        var screen = Screen.GetBounds(location);
 
-        local.X += 1;
-        local.Y += 20;
+        location.X += 1;
+        location.Y += 20;
 
         this.active = active;
 
@@ -247,15 +247,15 @@ public class FormToolTip : Form
 
             // Keeps the popup inside the right screen edge. Example: screen right 1920, width 300
             // and cursor x 1700 give x 1701; 1701 + 300 + 1 exceeds 1920, so x becomes 1618.
-            if (screen.Right < local.X + Width + 1)
-                local.X = screen.Right - Width - 2;
+            if (screen.Right < location.X + Width + 1)
+                location.X = screen.Right - Width - 2;
 
             // With no room below, the popup flips above the cursor: y becomes cursor y minus
             // Height.
-            if (screen.Bottom < local.Y + Height + 20)
-                local.Y = (local.Y - Height - 20);
+            if (screen.Bottom < location.Y + Height + 20)
+                location.Y = (location.Y - Height - 20);
 
-            Location = local;
+            Location = location;
 
             // Dropping the reshow timer makes the next InitTimerShowRepititive create a new one,
             // which waits initialDelay rather than reshowDelay.

@@ -814,11 +814,11 @@ public class UserControlElement : UserControlBase
       API.GetSystemTime(out var time);
       // Synchronize runs at most once for each distinct value of TicksOfDay / 100, however often
       // idle fires.
-      long num = time.TicksOfDay / 100;
-      if (num != lastSynchronisationTicks)
+      long ticks = time.TicksOfDay / 100;
+      if (ticks != lastSynchronisationTicks)
       {
         SynchronizeNow();
-        lastSynchronisationTicks = num;
+        lastSynchronisationTicks = ticks;
       }
     }
     else

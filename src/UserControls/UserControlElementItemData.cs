@@ -730,7 +730,7 @@ namespace utilUIDotNet.UserControls
         }
 
         // all items can provide a control, override this function to provisde a specific control
-        // GetCotrolType must be overridden if a type is returned (it is not default)
+        // GetControlType must be overridden if a type is returned (it is not default)
         internal string ControlTypeName
         {
             get { return this.GetControlType(); }
@@ -1320,7 +1320,7 @@ namespace utilUIDotNet.UserControls
             selecteditem = sel.LastItem;
 
             UserControlElementItem.ModifierKeyState modifier = UserControlElementItem.ModifierKeyEventArgs.GetModifier(e.Modifiers);
-            bool dummy = false;
+            bool atEnd = false;
             // Without MultiSelect every modifier is dropped, so Shift and Ctrl act like plain keys
             // and Ctrl plus a letter also reaches NavigateToItem below.
             if (!MulitSelect)
@@ -1421,18 +1421,18 @@ namespace utilUIDotNet.UserControls
                             this.ParentElement.MakeVisible(selecteditem, MoveItem.Bottom);
                         }
 
-                        UserControlElementItemData item = this.ParentElement.FirstVisibleItemFrom(selecteditem, out dummy);
+                        UserControlElementItemData item = this.ParentElement.FirstVisibleItemFrom(selecteditem, out atEnd);
 
                         if (item != null)
                         {
                             // search next visible item, there must one
-                            if (!dummy && item == selecteditem)
+                            if (!atEnd && item == selecteditem)
                             {
-                                // When the cursor already is the first visible item and the out
-                                // flag is false, it is scrolled to the bottom and the new first
+                                // When the cursor already is the first visible item and
+                                // atEnd is false, it is scrolled to the bottom and the new first
                                 // visible item is taken, so each Page Up moves one page.
                                 this.ParentElement.MakeVisible(item, MoveItem.Bottom);
-                                item = this.ParentElement.FirstVisibleItemFrom(item, out dummy);
+                                item = this.ParentElement.FirstVisibleItemFrom(item, out atEnd);
                             }
 
                             if (item != null)
@@ -1476,14 +1476,14 @@ namespace utilUIDotNet.UserControls
                             this.ParentElement.MakeVisible(selecteditem, MoveItem.Top);
                         }
 
-                        UserControlElementItemData item = this.ParentElement.LastVisibleItemFrom(selecteditem, out dummy);
+                        UserControlElementItemData item = this.ParentElement.LastVisibleItemFrom(selecteditem, out atEnd);
                         if (item != null)
                         {
                             // search next visible item, there must one
-                            if (!dummy && item == selecteditem)
+                            if (!atEnd && item == selecteditem)
                             {
                                 this.ParentElement.MakeVisible(item, MoveItem.Top);
-                                item = this.ParentElement.LastVisibleItemFrom(item, out dummy);
+                                item = this.ParentElement.LastVisibleItemFrom(item, out atEnd);
                             }
 
                             if (item != null)

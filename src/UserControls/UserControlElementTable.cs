@@ -460,17 +460,17 @@ namespace utilUIDotNet.UserControls {
             get {
                 int count = 0;
                 if (this.rows != null) {
-                    foreach (UserControlElementTableItemData uces in rows) {
-                        if(uces != null && uces.Items != null)
-                            if (count < uces.Items.Count)
-                                count = uces.Items.Count;
+                    foreach (UserControlElementTableItemData uceti in rows) {
+                        if(uceti != null && uceti.Items != null)
+                            if (count < uceti.Items.Count)
+                                count = uceti.Items.Count;
                     }
                 }
                 else {
-                    foreach (UserControlElementTableItemData uces in columns) {
-                        if (uces != null || uces.Items != null)
-                            if (count < uces.Items.Count)
-                                count = uces.Items.Count;
+                    foreach (UserControlElementTableItemData uceti in columns) {
+                        if (uceti != null || uceti.Items != null)
+                            if (count < uceti.Items.Count)
+                                count = uceti.Items.Count;
                     }
                 }
                 return count;
@@ -736,7 +736,7 @@ namespace utilUIDotNet.UserControls {
         /// </summary>
         /// <returns>the calculated height of the Table</returns>
         private int CalcAllItemsHeight() {
-            UserControlElementTableItemCollection maxUcueticLength = null;
+            UserControlElementTableItemCollection longestItems = null;
             int count = 0;
             int sumRowHeights = 0;
             if (this.rows != null) {
@@ -745,8 +745,8 @@ namespace utilUIDotNet.UserControls {
                         // The longest item collection decides how many row indexes are summed.
                         // Each index adds the tallest item at that index, so heights 20, 25 and 20
                         // give 65.
-                        if (maxUcueticLength == null || maxUcueticLength.Count < uceti.Items.Count) {
-                            maxUcueticLength = uceti.Items;
+                        if (longestItems == null || longestItems.Count < uceti.Items.Count) {
+                            longestItems = uceti.Items;
                         }
                     }
                 }
@@ -754,14 +754,14 @@ namespace utilUIDotNet.UserControls {
             else {
                 foreach (UserControlElementTableItemData uceti in this.columns) {
                     if (uceti != null || uceti.Items != null) {
-                        if (maxUcueticLength == null || maxUcueticLength.Count < uceti.Items.Count) {
-                            maxUcueticLength = uceti.Items;
+                        if (longestItems == null || longestItems.Count < uceti.Items.Count) {
+                            longestItems = uceti.Items;
                         }
                     }
                 }
             }
-            if(maxUcueticLength != null) {
-                for(count = 0; count < maxUcueticLength.Count; count++) {
+            if(longestItems != null) {
+                for(count = 0; count < longestItems.Count; count++) {
                     sumRowHeights += GetRowHeight(count);
                 }
             }
@@ -780,9 +780,9 @@ namespace utilUIDotNet.UserControls {
             if(this.rows != null) {
                 rowWidth = rows.Count;
             }
-            foreach(UserControlElementTableItemData udeti in this.columns) {
-                if(udeti!= null) {
-                    sumColumns += udeti.Size.Width;
+            foreach(UserControlElementTableItemData uceti in this.columns) {
+                if(uceti!= null) {
+                    sumColumns += uceti.Size.Width;
                     // The first rows.Count splitters follow the row headers, so column splitters
                     // start at index rows.Count. Each one adds its width whether or not it is
                     // visible. With one row collection, three 100 px columns and 2 px splitters,
@@ -885,63 +885,63 @@ namespace utilUIDotNet.UserControls {
             // Only columns shift by the horizontal grid offset. Row headers placed above stay
             // fixed at the left.
             basePoint.X -= hScrollPositionGrid;
-            foreach (UserControlElementTableItemData rceti1 in this.columns) {
-                if (rceti1 != null) {
-                    if (!rceti1.Location.Equals(basePoint)) rceti1.Location = basePoint;
-                    rceti1.Size = new Size(rceti1.Size.Width, colHeight);
-                    itemWidth = rceti1.ItemWidth;
+            foreach (UserControlElementTableItemData uceti1 in this.columns) {
+                if (uceti1 != null) {
+                    if (!uceti1.Location.Equals(basePoint)) uceti1.Location = basePoint;
+                    uceti1.Size = new Size(uceti1.Size.Width, colHeight);
+                    itemWidth = uceti1.ItemWidth;
 
                     // A column counts as visible when it starts inside the display area, so none
                     // is drawn over the row headers. Its cells must still fit vertically.
                     visible = (basePoint.X >= this.displayRectangle.Left && basePoint.X < this.displayRectangle.Right);
                     point.X = basePoint.X;
-                    currentSize.Width = rceti1.Size.Width;
+                    currentSize.Width = uceti1.Size.Width;
 
-                    foreach (UserControlElementTableItemData rceti2 in rceti1.Items) {
-                        if (rceti2 != null ) {
+                    foreach (UserControlElementTableItemData uceti2 in uceti1.Items) {
+                        if (uceti2 != null ) {
                             // A cell takes its height and vertical position from the item at the
                             // same index in the last row collection, which keeps cells aligned
                             // with the row headers.
-                            uceti = GetRowFrom(rows.Count-1, rceti2);
+                            uceti = GetRowFrom(rows.Count-1, uceti2);
                             if(uceti!=null) {
                                 currentSize.Height = uceti.Size.Height;
                                 point.Y = uceti.Location.Y;
-                                if (!rceti2.Location.Equals(point)) rceti2.Location = point;
-                                if (!rceti2.Size.Equals(currentSize)) rceti2.Size = currentSize;
-                                if(itemWidth < rceti2.ItemWidth) {
-                                    itemWidth = rceti2.ItemWidth;
+                                if (!uceti2.Location.Equals(point)) uceti2.Location = point;
+                                if (!uceti2.Size.Equals(currentSize)) uceti2.Size = currentSize;
+                                if(itemWidth < uceti2.ItemWidth) {
+                                    itemWidth = uceti2.ItemWidth;
                                 }
                                 // The collection's EmptyItem is positioned but never shown.
-                                if (visible && rceti2 != rceti1.Items.EmptyItem) {
-                                    if (rceti2.Size.Height != 0 && point.Y >= this.displayRectangle.Top
+                                if (visible && uceti2 != uceti1.Items.EmptyItem) {
+                                    if (uceti2.Size.Height != 0 && point.Y >= this.displayRectangle.Top
                                             && point.Y + currentSize.Height <= this.displayRectangle.Bottom) {
-                                        rceti2.Visible = true;
+                                        uceti2.Visible = true;
                                         ++VisibleCount;
                                     }
                                     else {
 
-                                        rceti2.Visible = false;
+                                        uceti2.Visible = false;
                                     }
                                 }
                                 else {
-                                    rceti2.Visible = false;
+                                    uceti2.Visible = false;
                                 }
                             }
                         }
                     }
                     if(showColumns && visible) {
-                        rceti1.Visible = true;
+                        uceti1.Visible = true;
                         ++VisibleCount;
                     }
                     else {
-                        rceti1.Visible = false;
+                        uceti1.Visible = false;
                     }
 
                     basePoint.X += currentSize.Width;
                     
                     // The splitter right of a column can be dragged between the column's minimum
                     // width and the widest item in it.
-                    SetVSplitter(splitterPos++, (rceti1.Location.X + rceti1.MinimumWidth), (rceti1.Location.X + itemWidth), ref basePoint);
+                    SetVSplitter(splitterPos++, (uceti1.Location.X + uceti1.MinimumWidth), (uceti1.Location.X + itemWidth), ref basePoint);
                 }
             }
             VSplitterLengthUpdate();

@@ -41,8 +41,8 @@ namespace utilUIDotNet.UserControls
 
             Rectangle rect = Rectangle.Empty;
             UserControlElementItemData resData = null;
-            UserControlElementTreeItemData ituData = null;
-            UserControlElementTreeItemData pitData = null;
+            UserControlElementTreeItemData treeItemData = null;
+            UserControlElementTreeItemData parentItem = null;
 
             foreach (UserControlElementItemData itemData in this.AllItemList)
             {
@@ -52,13 +52,13 @@ namespace utilUIDotNet.UserControls
                     rect = new Rectangle(0, itemData.Location.Y, this.Width, itemData.Size.Height);
                     if (rect.Contains(pt))
                     {
-                        ituData = itemData as UserControlElementTreeItemData;
-                        pitData = null;
-                        if (ituData != null && ituData.ParentCollection != null)
-                            pitData = ituData.ParentCollection.ParentItem;
+                        treeItemData = itemData as UserControlElementTreeItemData;
+                        parentItem = null;
+                        if (treeItemData != null && treeItemData.ParentCollection != null)
+                            parentItem = treeItemData.ParentCollection.ParentItem;
                         // A tree item counts only when it has no parent item or its parent is
                         // expanded. Other item types always count.
-                        if (ituData == null || pitData == null || pitData.Expanded)
+                        if (treeItemData == null || parentItem == null || parentItem.Expanded)
                         {
                             resData = itemData;
                             break;

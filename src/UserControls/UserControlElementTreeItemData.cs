@@ -333,10 +333,10 @@ namespace utilUIDotNet.UserControls
             // A zero-height item gets width 0. The tree never marks such an item visible.
             if (this.Size.Height > 0)
             {
-                int tmp = 0;
+                int firstImage = 0;
                 if (extendStateSymbol != ExtendStateSymbolType.Custom)
                 {
-                    tmp = 1;
+                    firstImage = 1;
                     width += LoadExtendStateImage();
                 }
 
@@ -344,7 +344,7 @@ namespace utilUIDotNet.UserControls
                 // above, so the loop stops at index 1. For Custom, image 0 is counted like any
                 // other image. Example: arrow 18, one 16 px image plus 2 px spacing, and text
                 // measuring 60 give 96.
-                for (int i = ImageCount - 1; i >= tmp; i--)
+                for (int i = ImageCount - 1; i >= firstImage; i--)
                 {
                     UserControlElementItemData.ImageItem itemData = GetImageItem(i);
 

@@ -78,7 +78,7 @@ namespace utilUIDotNet.Controls.Basic
         // the ToolStripItem's command id
         int command;
 
-        // the TooLStripItem's group id
+        // the ToolStripItem's group id
         int group;
 
         
@@ -236,7 +236,7 @@ namespace utilUIDotNet.Controls.Basic
     }
 
     /// <summary>
-    /// Represents a ToolStripButtonItem with ToolStrpItemType.ToggleButton
+    /// Represents a ToolStripButtonItem with ToolStripItemType.ToggleButton
     /// which gets checked or unchecked when clicked
     /// </summary>
     public class ControlToolStripButtonToggleData : ControlToolStripButtonData

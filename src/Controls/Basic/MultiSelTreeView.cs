@@ -182,7 +182,7 @@ namespace utilUIDotNet.Controls.Basic
         {
             base.OnClick(e);
             // These are equality checks, so Ctrl+Shift matches neither and acts as a plain click.
-            bool bCtkrlKey = (ModifierKeys == Keys.Control);
+            bool bCtrlKey = (ModifierKeys == Keys.Control);
             bool bShiftKey = (ModifierKeys == Keys.Shift);
             bool bChanged = false;
             // This relies on TreeView passing MouseEventArgs to OnClick; any other EventArgs makes
@@ -211,7 +211,7 @@ namespace utilUIDotNet.Controls.Basic
             // Old highlighting is removed first and the final set repainted at the end, so nodes
             // dropped from the set lose their colours.
             RemovePaintFromNodes();
-            if (bCtkrlKey)
+            if (bCtrlKey)
             {
                 // Ctrl toggles membership and leaves the Shift anchor m_firstNode unchanged.
                 if (!m_coll.Contains(node))

@@ -398,7 +398,7 @@ namespace utilUIDotNet.UserControls.Basic
             }
         }
 
-        #endregion controls eventHansling
+        #endregion controls eventHandling
 
     }
 }

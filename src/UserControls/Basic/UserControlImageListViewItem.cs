@@ -57,7 +57,7 @@ namespace utilUIDotNet.UserControls.Basic
     /// When false, Resize and OnSizeChanged skip SetItemPosition. The ImageHandler and Text setters
     /// clear it only around their own call of SetItemPosition.
     /// </summary>
-    private bool setPostition;
+    private bool setPosition;
 
     /// <summary>
     /// A counter, because the item and its caption each raise enter and leave. The highlight lasts
@@ -167,9 +167,9 @@ namespace utilUIDotNet.UserControls.Basic
           }
 
           // Positioning runs here regardless of the resize flag.
-          setPostition = false;
+          setPosition = false;
           SetItemPosition();
-          setPostition = true;
+          setPosition = true;
         }
       }
     }
@@ -279,9 +279,9 @@ namespace utilUIDotNet.UserControls.Basic
           // Visibility follows the parent's EnableText at the moment the text is set.
           labelItem.Visible = parentView.EnableText;
           labelItem.Text = value;
-          setPostition = false;
+          setPosition = false;
           SetItemPosition();
-          setPostition = true;
+          setPosition = true;
         }
       }
     }
@@ -370,7 +370,7 @@ namespace utilUIDotNet.UserControls.Basic
       transparence      = Color.Empty;
       spacing           = 2;
       highLighted       = 0;
-      setPostition      = true;
+      setPosition      = true;
       isPressing        = false;
       clicked           = false;
     }
@@ -486,7 +486,7 @@ namespace utilUIDotNet.UserControls.Basic
 
     private void UserControlImageListViewItem_Resize(object sender, System.EventArgs e)
     {
-      if (setPostition)
+      if (setPosition)
       {
         SetItemPosition();
       }
@@ -495,7 +495,7 @@ namespace utilUIDotNet.UserControls.Basic
     protected override void OnSizeChanged(System.EventArgs e)
     {
       base.OnSizeChanged(e);
-      if (setPostition)
+      if (setPosition)
       {
         SetItemPosition();
       }
