@@ -148,7 +148,7 @@ namespace utilUIDotNet.Controls
             // 0x000F is WM_PAINT. Spacing is sent once, on the first paint after construction or
             // after Spacing changes, when the handle exists; the Spacing setter clears the flag so
             // this runs again.
-            if (((uint)m.Msg) == 0x000F && !setSpacingDone)
+            if (m.Msg == 0x000F && !setSpacingDone)
             {
                 // first time after control visible anython
                 setSpacingDone = true;

@@ -102,7 +102,7 @@ namespace utilUIDotNet.Controls
                 {
                     foreach (Control ctrl in this.Parent.Controls)
                     {
-                        if ((object)ctrl != (object)this)
+                        if (ctrl != this)
                         {
                             if (ctrl.Visible && ctrl.Width > 0 && ctrl.Height > 0)
                             {

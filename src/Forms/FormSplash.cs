@@ -240,13 +240,13 @@ namespace utilUIDotNet.Forms
             if (branchType == BrancheType.AR || branchType == BrancheType.ME || branchType == BrancheType.B2C || branchType == BrancheType.VIEWER)
             {
                 size = new Size(385,22);
-                size = (Size)DpiScale.ScaledSize(size);
+                size = DpiScale.ScaledSize(size);
                 location = (Point)DpiScale.ScaledSize(new Size(240, 272));
             }
             else if (branchType.Equals(BrancheType.GEO))
             {
                 size = new Size(385, 22);
-                size = (Size)DpiScale.ScaledSize(size);
+                size = DpiScale.ScaledSize(size);
                 location = (Point)DpiScale.ScaledSize(new Size(200, 126));
             }
             else

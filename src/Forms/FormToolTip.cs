@@ -580,11 +580,10 @@ public class FormToolTip : Form
 
         var itemSize = new Size(yOffset, 2);
 
-        var foreColor = Color.FromKnownColor(KnownColor.InfoText);
         var rectBorder = new Rectangle(0, 0, Width - 2, Height - 2);
 
         // The border and all text use DisabledTextColor.
-        foreColor = Colors.DisabledTextColor;
+        var foreColor = Colors.DisabledTextColor;
 
         using (var linBrush = Brushes.ToolTipBrush(
             rectBorder,

@@ -1449,7 +1449,7 @@ public class UserControlElement : UserControlBase
     selectionRect.Location = PointToScreen(selectionRect.Location);
     // The form is moved only when the bounds change, which avoids needless repaints on small mouse
     // moves.
-    if (!rectangleSelectionControl.Bounds.Equals((object)selectionRect))
+    if (!rectangleSelectionControl.Bounds.Equals(selectionRect))
     {
       rectangleSelectionControl.Location = selectionRect.Location;
       rectangleSelectionControl.Size = selectionRect.Size;
@@ -1524,7 +1524,7 @@ public class UserControlElement : UserControlBase
       // A new string starts when the same single letter is typed again, so repeated letters cycle
       // through matches, or when the pause since the last key reaches AutoNavigateToConcatString.
       // Otherwise the key is appended. Example: "a" then "p" typed quickly search "ap".
-      if (navigateToString.Length == 1 && navigateToString[0] == keyChar || now.Subtract(navigateToLastDate).TotalMilliseconds >= (double)utilUI.Times.AutoNavigateToConcatString)
+      if (navigateToString.Length == 1 && navigateToString[0] == keyChar || now.Subtract(navigateToLastDate).TotalMilliseconds >= utilUI.Times.AutoNavigateToConcatString)
       {
         navigateToString = keyChar.ToString();
       }

@@ -1160,8 +1160,7 @@ namespace utilUIDotNet.UserControls
             // selects anything.
             const int NOT_FOUND = 0;
             // FOUND_DOWN means this item was reached through GetPrevItem, FOUND_UP that it was
-            // reached through GetNextItem. The loop below writes the literal values 1 and 2 for
-            // them.
+            // reached through GetNextItem.
             const int FOUND_DOWN = 1; 
             const int FOUND_UP = 2;
             const int FOUND_NOTHING = -1;
@@ -1190,7 +1189,7 @@ namespace utilUIDotNet.UserControls
                 // When the anchor is this item, the range is just this item.
                 if (UserControlElementItemDataListItem == this)
                 {
-                    flag = 1;
+                    flag = FOUND_DOWN;
                 }
 
                 // erster Backward item
@@ -1207,7 +1206,7 @@ namespace utilUIDotNet.UserControls
                             // prevItem is the last item to select
                             if (UserControlElementItemDataListItem == this)
                             {
-                                flag = 1;
+                                flag = FOUND_DOWN;
                             }
                         }
                         else
@@ -1230,7 +1229,7 @@ namespace utilUIDotNet.UserControls
                                 // nextItem is the last item to select
                                 if (UserControlElementItemDataListItem == this)
                                 {
-                                    flag = 2;
+                                    flag = FOUND_UP;
                                 }
                             }
                             else

@@ -521,7 +521,7 @@ namespace utilUIDotNet.UserControls
                 // A page step is the client height minus one row, so one row stays in view.
                 // Example: client 300 and row 18 give 282. When the client is no taller than a
                 // row, 10 is used.
-                VerticalScroll.LargeChange = (int)(ClientSize.Height > VerticalScroll.SmallChange ? ClientSize.Height - VerticalScroll.SmallChange : 10);
+                VerticalScroll.LargeChange = ClientSize.Height > VerticalScroll.SmallChange ? ClientSize.Height - VerticalScroll.SmallChange : 10;
                 HorizontalScroll.SmallChange = levelShifting;
                 HorizontalScroll.LargeChange = (ClientSize.Width > HorizontalScroll.SmallChange) ? ClientSize.Width - HorizontalScroll.SmallChange : 10;
 

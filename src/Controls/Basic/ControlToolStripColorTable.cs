@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using utilUI;
-using Enum = System.Enum;
 
 namespace utilUIDotNet.Controls.Basic
 {

@@ -553,8 +553,7 @@ namespace utilUIDotNet.UserControls.Basic
     {
       base.OnPaint(e);
 
-      object cachedImage = null;
-      cachedImage = ParentView.ImageHashTable[hImage];
+      object cachedImage = ParentView.ImageHashTable[hImage];
 
       if ((cachedImage != null) && (cachedImage is Image))
       {
